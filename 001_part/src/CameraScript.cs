@@ -73,7 +73,7 @@ public class CameraScript : MonoBehaviour {
 		perspective = tempPerspective.transform;
 	}
 
-	void Start () {
+	public void Start () {
 		if (target) {
 			targetScript = target.GetComponent<VehicleParent>();
 			

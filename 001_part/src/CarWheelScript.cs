@@ -487,7 +487,7 @@ public class CarWheelScript : MonoBehaviour
       RaycastHit hitInfo = default;
       Ray ray2 = default;
       ray2.origin = ((Component)wheelCol).transform.position;
-      ray2.direction = (0f - ((Component)wheelCol).transform.up);
+      ray2.direction = (-((Component)wheelCol).transform.up);
       WheelHit wheelHit = default;
       float camber = wheelScript.camber;
       // Camber is applied as rotation about x each frame; suspensionType below may change it for

@@ -11,7 +11,7 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 	private UnityEngine.GameObject vehicle;
 	private int vehicleIndex = -1;
 	private UnityEngine.GameObject newVehicle;
-	private VehicleParent2 newVehicleScript;
+	private VehicleParent newVehicleScript;
 	public UnityEngine.GameObject[] vehicles; 
 	[System.NonSerialized]
 	public static UnityEngine.Vector3 spawnPoint; 
@@ -23,7 +23,7 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 	[System.NonSerialized]
 	public static UnityEngine.Transform cam;
 	[System.NonSerialized]
-	public static CameraScript_2 camScript;
+	public static CameraScript2 camScript;
 	public UnityEngine.GameObject title; 
 	private bool automaticShift = true;
 	private int boostType;
@@ -33,7 +33,7 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 	public bool setBoostPower = true;
 	public UnityEngine.Transform hud;
 	public UnityEngine.Material[] hudBoostMaterials;
-	private HUDScript2 hudScript; 
+	private HUDScript hudScript; 
 	[System.NonSerialized]
 	public static UnityEngine.Material[] boostMaterials;
 	public float fallLimit = -300;
@@ -158,9 +158,9 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 			
 		}  
 		if (cam)
-			camScript = (CameraScript_2)cam.GetComponent(typeof(CameraScript_2));
+			camScript = (CameraScript2)cam.GetComponent(typeof(CameraScript2));
 		if (hud)
-			hudScript = (HUDScript2)hud.GetComponent(typeof(HUDScript2));
+			hudScript = (HUDScript)hud.GetComponent(typeof(HUDScript));
 		// Casting positive infinity to int has no defined value in C#; the cap this sets depends
 		// on the runtime's conversion, not on a chosen frame rate.
 		UnityEngine.Application.targetFrameRate = (int)disableFPSCap;
@@ -228,7 +228,7 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 		vehicle = vehicles[0];
 		// Uses the instance spawn fields, not the static copies used for respawn.
 		newVehicle = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(vehicle, spawnPointSet, UnityEngine.Quaternion.LookRotation(spawnRotation, UnityEngine.Vector3.up));  
-		newVehicleScript = (VehicleParent2)newVehicle.GetComponent(typeof(VehicleParent2)); 
+		newVehicleScript = (VehicleParent)newVehicle.GetComponent(typeof(VehicleParent)); 
 		newVehicleScript.autoShift = automaticShift; 
 		newVehicleScript.boostType = boostType;
 		// Needs camScript set in Start; with no main camera or no camera script this throws.

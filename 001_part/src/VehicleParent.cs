@@ -1246,7 +1246,7 @@ public class VehicleParent : MonoBehaviour
 		// Grounded spin above √10 (about 3.16 rad/s) is damped.
 		if (!(base.rigidbody.angularVelocity.sqrMagnitude <= 10) && oneGrounded)
 		{
-			base.rigidbody.AddTorque((0f - base.rigidbody.angularVelocity) * 40 * fixedDelta, ForceMode.Acceleration);
+			base.rigidbody.AddTorque((-base.rigidbody.angularVelocity) * 40 * fixedDelta, ForceMode.Acceleration);
 		}
 		if (oneGrounded && wheels.Length > 2 && !(Mathf.Abs(Vector3.Dot(base.transform.right, normalAverage)) <= 0.1f))
 		{
