@@ -7,41 +7,41 @@ public class BKP_ControlScript1 : UnityEngine.MonoBehaviour { [System.NonSeriali
     /// default values.
     /// </summary>
     public void Start () {
-    accelAxisStatic = accelAxis;
-    gasAxisStatic = gasAxis;
-    brakeAxisStatic = brakeAxis;
-    steerAxisStatic = steerAxis;
-    flipAxisStatic = flipAxis;
-    rollAxisStatic = rollAxis;
-    boostButtonStatic = boostButton;
-    ebrakeButtonStatic = ebrakeButton;
-    upShiftButtonStatic = upShiftButton;
-    downShiftButtonStatic = downShiftButton;
-    camAxisXStatic = camAxisX;
-    camAxisYStatic = camAxisY;
-    changeCamModeButtonStatic = changeCamModeButton;
-    changeCamPosButtonStatic = changeCamPosButton;
-    lookBackButtonStatic = lookBackButton;
-    resetButtonStatic = resetButton;
-    respawnButtonStatic = respawnButton;
-    restartButtonStatic = restartButton;
-    spawnPoint = spawnPointSet;
-    spawnRot = spawnRotation;
-    cam = mainCam;
-    boostMaterials = hudBoostMaterials;
+    accelAxisStatic = ControlScript.accelAxisStatic = accelAxis;
+    gasAxisStatic = ControlScript.gasAxisStatic = gasAxis;
+    brakeAxisStatic = ControlScript.brakeAxisStatic = brakeAxis;
+    steerAxisStatic = ControlScript.steerAxisStatic = steerAxis;
+    flipAxisStatic = ControlScript.flipAxisStatic = flipAxis;
+    rollAxisStatic = ControlScript.rollAxisStatic = rollAxis;
+    boostButtonStatic = ControlScript.boostButtonStatic = boostButton;
+    ebrakeButtonStatic = ControlScript.ebrakeButtonStatic = ebrakeButton;
+    upShiftButtonStatic = ControlScript.upShiftButtonStatic = upShiftButton;
+    downShiftButtonStatic = ControlScript.downShiftButtonStatic = downShiftButton;
+    camAxisXStatic = ControlScript.camAxisXStatic = camAxisX;
+    camAxisYStatic = ControlScript.camAxisYStatic = camAxisY;
+    changeCamModeButtonStatic = ControlScript.changeCamModeButtonStatic = changeCamModeButton;
+    changeCamPosButtonStatic = ControlScript.changeCamPosButtonStatic = changeCamPosButton;
+    lookBackButtonStatic = ControlScript.lookBackButtonStatic = lookBackButton;
+    resetButtonStatic = ControlScript.resetButtonStatic = resetButton;
+    respawnButtonStatic = ControlScript.respawnButtonStatic = respawnButton;
+    restartButtonStatic = ControlScript.restartButtonStatic = restartButton;
+    spawnPoint = ControlScript.spawnPoint = spawnPointSet;
+    spawnRot = ControlScript.spawnRot = spawnRotation;
+    cam = ControlScript.cam = mainCam;
+    boostMaterials = ControlScript.boostMaterials = hudBoostMaterials;
     // Sets the statics' starting value. The units button changes only the static, not
     // useMetricUnits.
-    metricUnits = useMetricUnits;
-    tireMark = tireMarkObject;
-    tireMarkLength = tireMarkLengthSet;
-    tireMarkQuality = tireMarkQualitySet;
-    tireMarkTime = tireMarkTimeSet; }
+    metricUnits = ControlScript.metricUnits = useMetricUnits;
+    tireMark = ControlScript.tireMark = tireMarkObject;
+    tireMarkLength = ControlScript.tireMarkLength = tireMarkLengthSet;
+    tireMarkQuality = ControlScript.tireMarkQuality = tireMarkQualitySet;
+    tireMarkTime = ControlScript.tireMarkTime = tireMarkTimeSet; }
     
     public void Update () {
      // Converts the last frame's seconds to milliseconds and scales them by the time scale. At 60
      // fps (about 0.0167 s) with a time scale of 0.5, this gives about 8.3. Other scripts read
      // this shared static, so it changes once per rendered frame.
-     delta = UnityEngine.Time.deltaTime*1000*UnityEngine.Time.timeScale;
+     delta = ControlScript.delta = UnityEngine.Time.deltaTime*1000*UnityEngine.Time.timeScale;
      if (UnityEngine.Input.GetButtonDown(restartButton)){
        // Sets the time scale back to 1 before reloading, because the time scale is global and
        // would otherwise carry the slider's value into the reloaded scene.
@@ -65,7 +65,7 @@ public class BKP_ControlScript1 : UnityEngine.MonoBehaviour { [System.NonSeriali
     /// Holds the fixed step times 100, so the default 0.01 s step gives 1. Because OnGUI ties the
     /// step to the time scale, this value drops when the game is slowed down.
     /// </summary>
-    public void FixedUpdate () { fixedDelta = UnityEngine.Time.fixedDeltaTime*100; }
+    public void FixedUpdate () { fixedDelta = ControlScript.fixedDelta = UnityEngine.Time.fixedDeltaTime*100; }
     
     public void OnGUI () {
      UnityEngine.GUI.Label(new UnityEngine.Rect(ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.02f, 0.05f)).x, ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.02f, 0.05f)).y, 100, 100), "Time Scale");
@@ -97,7 +97,7 @@ public class BKP_ControlScript1 : UnityEngine.MonoBehaviour { [System.NonSeriali
        // Switches only between quality levels 0 and 1. Any level other than 0 is shown as High and
        // is set back to 0 on the next click.
        if (UnityEngine.GUI.Button(new UnityEngine.Rect(ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.02f, 0.7f)).x, ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.02f, 0.7f)).y, ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.15f, 0.04f)).x, ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.15f, 0.05f)).y), (UnityEngine.QualitySettings.GetQualityLevel() != 0) ? "Quality: High" : "Quality: Low")) { UnityEngine.QualitySettings.SetQualityLevel((UnityEngine.QualitySettings.GetQualityLevel() != 0) ? 0 : 1); }
-       if (UnityEngine.GUI.Button(new UnityEngine.Rect(ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.02f, 0.8f)).x, ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.02f, 0.8f)).y, ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.15f, 0.04f)).x, ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.15f, 0.05f)).y), !(metricUnits) ? "Units: Imperial" : "Units: Metric")) { metricUnits = !(metricUnits); }
+       if (UnityEngine.GUI.Button(new UnityEngine.Rect(ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.02f, 0.8f)).x, ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.02f, 0.8f)).y, ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.15f, 0.04f)).x, ViewHelper.NormalViewPos(new UnityEngine.Vector2(0.15f, 0.05f)).y), !(metricUnits) ? "Units: Imperial" : "Units: Metric")) { metricUnits = ControlScript.metricUnits = !(metricUnits); }
        // vehicleIndex stays -1 until a menu button sets it. The index is never reset afterwards,
        // but vehicle is also set here, so this block runs only once. The menu buttons assume the
        // vehicles array has at least 13 entries; a shorter array throws on the missing index.

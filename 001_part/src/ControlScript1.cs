@@ -110,41 +110,41 @@ public class ControlScript1 : MonoBehaviour
 	/// </summary>
 	public virtual void Start ()
 	{
-		accelAxisStatic = accelAxis;
-		gasAxisStatic = gasAxis;
-		brakeAxisStatic = brakeAxis;
-		steerAxisStatic = steerAxis;
-		flipAxisStatic = flipAxis;
-		rollAxisStatic = rollAxis;
-		boostButtonStatic = boostButton;
-		ebrakeButtonStatic = ebrakeButton;
-		upShiftButtonStatic = upShiftButton;
-		downShiftButtonStatic = downShiftButton;
-		camAxisXStatic = camAxisX;
-		camAxisYStatic = camAxisY;
-		changeCamModeButtonStatic = changeCamModeButton;
-		changeCamPosButtonStatic = changeCamPosButton;
-		lookBackButtonStatic = lookBackButton;
-		resetButtonStatic = resetButton;
-		respawnButtonStatic = respawnButton;
-		restartButtonStatic = restartButton;
-		spawnPoint = spawnPointSet;
-		spawnRot = spawnRotation;
-		cam = mainCam;
-		boostMaterials = hudBoostMaterials;
-		metricUnits = useMetricUnits;
-		tireMark = tireMarkObject;
-		tireMarkLength = tireMarkLengthSet;
-		tireMarkQuality = tireMarkQualitySet;
-		tireMarkTime = tireMarkTimeSet;
+		accelAxisStatic = ControlScript.accelAxisStatic = accelAxis;
+		gasAxisStatic = ControlScript.gasAxisStatic = gasAxis;
+		brakeAxisStatic = ControlScript.brakeAxisStatic = brakeAxis;
+		steerAxisStatic = ControlScript.steerAxisStatic = steerAxis;
+		flipAxisStatic = ControlScript.flipAxisStatic = flipAxis;
+		rollAxisStatic = ControlScript.rollAxisStatic = rollAxis;
+		boostButtonStatic = ControlScript.boostButtonStatic = boostButton;
+		ebrakeButtonStatic = ControlScript.ebrakeButtonStatic = ebrakeButton;
+		upShiftButtonStatic = ControlScript.upShiftButtonStatic = upShiftButton;
+		downShiftButtonStatic = ControlScript.downShiftButtonStatic = downShiftButton;
+		camAxisXStatic = ControlScript.camAxisXStatic = camAxisX;
+		camAxisYStatic = ControlScript.camAxisYStatic = camAxisY;
+		changeCamModeButtonStatic = ControlScript.changeCamModeButtonStatic = changeCamModeButton;
+		changeCamPosButtonStatic = ControlScript.changeCamPosButtonStatic = changeCamPosButton;
+		lookBackButtonStatic = ControlScript.lookBackButtonStatic = lookBackButton;
+		resetButtonStatic = ControlScript.resetButtonStatic = resetButton;
+		respawnButtonStatic = ControlScript.respawnButtonStatic = respawnButton;
+		restartButtonStatic = ControlScript.restartButtonStatic = restartButton;
+		spawnPoint = ControlScript.spawnPoint = spawnPointSet;
+		spawnRot = ControlScript.spawnRot = spawnRotation;
+		cam = ControlScript.cam = mainCam;
+		boostMaterials = ControlScript.boostMaterials = hudBoostMaterials;
+		metricUnits = ControlScript.metricUnits = useMetricUnits;
+		tireMark = ControlScript.tireMark = tireMarkObject;
+		tireMarkLength = ControlScript.tireMarkLength = tireMarkLengthSet;
+		tireMarkQuality = ControlScript.tireMarkQuality = tireMarkQualitySet;
+		tireMarkTime = ControlScript.tireMarkTime = tireMarkTimeSet;
 	}
 	
 	public virtual void Update ()
 	{
 		// Milliseconds of game time; at timeScale 0.5 and a 20 ms frame this is 10.
-		delta = Time.deltaTime * 1000 * Time.timeScale;
+		delta = ControlScript.delta = Time.deltaTime * 1000 * Time.timeScale;
 		// Milliseconds of real frame time, ignoring time scale.
-		frameDelta = Time.deltaTime * 1000;
+		frameDelta = ControlScript.frameDelta = Time.deltaTime * 1000;
 		// Time scale is restored first so the reloaded level does not start slowed or paused.
 		if (Input.GetButtonDown(restartButton))
 		{
@@ -176,7 +176,7 @@ public class ControlScript1 : MonoBehaviour
 	public virtual void FixedUpdate ()
 	{
 		// Fixed step scaled by 100, so the default 0.01 s becomes 1.
-		fixedDelta = Time.fixedDeltaTime * 100;
+		fixedDelta = ControlScript.fixedDelta = Time.fixedDeltaTime * 100;
 	}
 	
 	public virtual void OnGUI ()

@@ -121,37 +121,35 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 		var disableFPSCap = System.Single.PositiveInfinity;
 		// Copies the inspector bindings into statics so other scripts can read them without a
 		// reference to this component; scripts reading them before this Start runs see null names.
-		accelAxisStatic = accelAxis; 
-		gasAxisStatic = gasAxis;     
-		brakeAxisStatic = brakeAxis; 
-		steerAxisStatic = steerAxis; 
-		flipAxisStatic = flipAxis; 
-		rollAxisStatic = rollAxis; 
-		boostButtonStatic = boostButton; 
-		ebrakeButtonStatic = ebrakeButton; 
-		upShiftButtonStatic = upShiftButton; 
-		downShiftButtonStatic = downShiftButton; 
-		camAxisXStatic = camAxisX; 
-		camAxisYStatic = camAxisY; 
-		changeCamModeButtonStatic = changeCamModeButton;
-		changeCamPosButtonStatic = changeCamPosButton;
-		lookBackButtonStatic = lookBackButton;
-		resetButtonStatic = resetButton;
-		respawnButtonStatic = respawnButton;
-		restartButtonStatic = restartButton; 
+		accelAxisStatic = ControlScript.accelAxisStatic = accelAxis; 
+		gasAxisStatic = ControlScript.gasAxisStatic = gasAxis;     
+		brakeAxisStatic = ControlScript.brakeAxisStatic = brakeAxis; 
+		steerAxisStatic = ControlScript.steerAxisStatic = steerAxis; 
+		flipAxisStatic = ControlScript.flipAxisStatic = flipAxis; 
+		rollAxisStatic = ControlScript.rollAxisStatic = rollAxis; 
+		boostButtonStatic = ControlScript.boostButtonStatic = boostButton; 
+		ebrakeButtonStatic = ControlScript.ebrakeButtonStatic = ebrakeButton; 
+		upShiftButtonStatic = ControlScript.upShiftButtonStatic = upShiftButton; 
+		downShiftButtonStatic = ControlScript.downShiftButtonStatic = downShiftButton; 
+		camAxisXStatic = ControlScript.camAxisXStatic = camAxisX; 
+		camAxisYStatic = ControlScript.camAxisYStatic = camAxisY; 
+		changeCamModeButtonStatic = ControlScript.changeCamModeButtonStatic = changeCamModeButton;
+		changeCamPosButtonStatic = ControlScript.changeCamPosButtonStatic = changeCamPosButton;
+		lookBackButtonStatic = ControlScript.lookBackButtonStatic = lookBackButton;
+		resetButtonStatic = ControlScript.resetButtonStatic = resetButton;
+		respawnButtonStatic = ControlScript.respawnButtonStatic = respawnButton;
+		restartButtonStatic = ControlScript.restartButtonStatic = restartButton; 
 		// Respawn code reads the static copy, while SpawnVehicle uses the instance field, so
 		// changing one after Start does not change the other.
-		spawnPoint = spawnPointSet; 
-		spawnRot = spawnRotation;
-		cam = mainCam;
-		boostMaterials = hudBoostMaterials;
-		// SpawnVehicle, called at the end of Start, resets this to false, so the inspector value
-		// never lasts past Start.
-		metricUnits = useMetricUnits;  
-		tireMark = tireMarkObject;
-		tireMarkLength = tireMarkLengthSet;
-		tireMarkQuality = tireMarkQualitySet;
-		tireMarkTime = tireMarkTimeSet; 
+		spawnPoint = ControlScript.spawnPoint = spawnPointSet; 
+		spawnRot = ControlScript.spawnRot = spawnRotation;
+		cam = ControlScript.cam = mainCam;
+		boostMaterials = ControlScript.boostMaterials = hudBoostMaterials;
+		metricUnits = ControlScript.metricUnits = useMetricUnits;  
+		tireMark = ControlScript.tireMark = tireMarkObject;
+		tireMarkLength = ControlScript.tireMarkLength = tireMarkLengthSet;
+		tireMarkQuality = ControlScript.tireMarkQuality = tireMarkQualitySet;
+		tireMarkTime = ControlScript.tireMarkTime = tireMarkTimeSet; 
 		if (noMenu) { 
 			if (title)
 				title.SetActive(false);
@@ -169,9 +167,9 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 	public virtual void Update () { 
 		// Milliseconds scaled by time scale, so it is zero while paused; at 60 fps and scale 1 it
 		// is about 16.7.
-		delta = UnityEngine.Time.deltaTime * 1000 * UnityEngine.Time.timeScale; 
+		delta = ControlScript.delta = UnityEngine.Time.deltaTime * 1000 * UnityEngine.Time.timeScale; 
 		// Unscaled milliseconds per frame, still counting while time scale is zero.
-		frameDelta = UnityEngine.Time.deltaTime * 1000;
+		frameDelta = ControlScript.frameDelta = UnityEngine.Time.deltaTime * 1000;
 		// Reads the instance field, not the static copy used for the other bindings.
 		if (UnityEngine.Input.GetButtonDown (restartButton)) { 
 			// Time scale is static and outlives the level reload, so it is reset here or a paused
@@ -201,22 +199,23 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 			if (steerTouch)
 				globalSteer = steerTouch.left ? -1 : steerTouch.right ? 1 : 0;
 			if (accelButtonTouch)
-				globalAccel = accelButtonTouch.pressed ? 1 : brakeButtonTouch.pressed ? -1 : 0;
+				globalAccel = ControlScript.globalAccel = accelButtonTouch.pressed ? 1 : brakeButtonTouch.pressed ? -1 : 0;
 			if (brakeButtonTouch)
-				globalBrake = brakeButtonTouch.pressed ? 1 : 0;
+				globalBrake = ControlScript.globalBrake = brakeButtonTouch.pressed ? 1 : 0;
 			if (ebrakeButtonTouch)
 				globalEbrake = ebrakeButtonTouch.pressed;
 		}
 		else {
 			globalSteer = UnityEngine.Input.GetAxis (steerAxisStatic);
-			globalAccel = UnityEngine.Input.GetAxis (accelAxisStatic);
-			globalBrake = UnityEngine.Input.GetAxis (brakeAxisStatic);
+			globalAccel = ControlScript.globalAccel = UnityEngine.Input.GetAxis (accelAxisStatic);
+			globalBrake = ControlScript.globalBrake = UnityEngine.Input.GetAxis (brakeAxisStatic);
 			globalEbrake = UnityEngine.Input.GetButton (ebrakeButtonStatic);
 		}
+		if (!newVehicleScript.ai) newVehicleScript.steerInput = globalSteer;
 	}
 	public virtual void FixedUpdate () { 
 		// Scaled by 100, unlike the millisecond deltas: a 0.02 s step gives 2.
-		fixedDelta = UnityEngine.Time.fixedDeltaTime * 100; 
+		fixedDelta = ControlScript.fixedDelta = UnityEngine.Time.fixedDeltaTime * 100; 
 	} 
 	/// <summary>
 	/// Always spawns the first prefab; an empty vehicles array throws here.
@@ -224,7 +223,6 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 	public virtual void SpawnVehicle () {
 		automaticShift = true;
 		boostType = 0;
-		metricUnits = false;  
 		vehicle = vehicles[0];
 		// Uses the instance spawn fields, not the static copies used for respawn.
 		newVehicle = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(vehicle, spawnPointSet, UnityEngine.Quaternion.LookRotation(spawnRotation, UnityEngine.Vector3.up));  

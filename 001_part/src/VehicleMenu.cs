@@ -119,42 +119,42 @@ public class VehicleMenu : MonoBehaviour {
 	// Use this for initialization
 	public void Start () {
 
-		 accelAxisStatic = accelAxis;
-		 gasAxisStatic = gasAxis;
-		 brakeAxisStatic = brakeAxis;
-		 steerAxisStatic = steerAxis;
-		 flipAxisStatic = flipAxis;
-		 rollAxisStatic = rollAxis;
-		 boostButtonStatic = boostButton;
-		 ebrakeButtonStatic = ebrakeButton;
-		 upShiftButtonStatic = upShiftButton;
-		 downShiftButtonStatic = downShiftButton;
-		 camAxisXStatic = camAxisX;
-		 camAxisYStatic = camAxisY;
-		 changeCamModeButtonStatic = changeCamModeButton;
-		 changeCamPosButtonStatic = changeCamPosButton;
-		 lookBackButtonStatic = lookBackButton;
-		 resetButtonStatic = resetButton;
-		 respawnButtonStatic = respawnButton;
-		 restartButtonStatic = restartButton;
+		 accelAxisStatic = ControlScript.accelAxisStatic = accelAxis;
+		 gasAxisStatic = ControlScript.gasAxisStatic = gasAxis;
+		 brakeAxisStatic = ControlScript.brakeAxisStatic = brakeAxis;
+		 steerAxisStatic = ControlScript.steerAxisStatic = steerAxis;
+		 flipAxisStatic = ControlScript.flipAxisStatic = flipAxis;
+		 rollAxisStatic = ControlScript.rollAxisStatic = rollAxis;
+		 boostButtonStatic = ControlScript.boostButtonStatic = boostButton;
+		 ebrakeButtonStatic = ControlScript.ebrakeButtonStatic = ebrakeButton;
+		 upShiftButtonStatic = ControlScript.upShiftButtonStatic = upShiftButton;
+		 downShiftButtonStatic = ControlScript.downShiftButtonStatic = downShiftButton;
+		 camAxisXStatic = ControlScript.camAxisXStatic = camAxisX;
+		 camAxisYStatic = ControlScript.camAxisYStatic = camAxisY;
+		 changeCamModeButtonStatic = ControlScript.changeCamModeButtonStatic = changeCamModeButton;
+		 changeCamPosButtonStatic = ControlScript.changeCamPosButtonStatic = changeCamPosButton;
+		 lookBackButtonStatic = ControlScript.lookBackButtonStatic = lookBackButton;
+		 resetButtonStatic = ControlScript.resetButtonStatic = resetButton;
+		 respawnButtonStatic = ControlScript.respawnButtonStatic = respawnButton;
+		 restartButtonStatic = ControlScript.restartButtonStatic = restartButton;
 
-		 spawnPoint = spawnPointSet;
-		 spawnRot = spawnRotation;
-		 cam = mainCam;
+		 spawnPoint = ControlScript.spawnPoint = spawnPointSet;
+		 spawnRot = ControlScript.spawnRot = spawnRotation;
+		 cam = ControlScript.cam = mainCam;
 
-		 boostMaterials = hudBoostMaterials;
-		 metricUnits = useMetricUnits;
+		 boostMaterials = ControlScript.boostMaterials = hudBoostMaterials;
+		 metricUnits = ControlScript.metricUnits = useMetricUnits;
 		
-		 tireMark = tireMarkObject;
-		 tireMarkLength = tireMarkLengthSet;
-		 tireMarkQuality = tireMarkQualitySet;
-		 tireMarkTime = tireMarkTimeSet;
+		 tireMark = ControlScript.tireMark = tireMarkObject;
+		 tireMarkLength = ControlScript.tireMarkLength = tireMarkLengthSet;
+		 tireMarkQuality = ControlScript.tireMarkQuality = tireMarkQualitySet;
+		 tireMarkTime = ControlScript.tireMarkTime = tireMarkTimeSet;
 	}
 	
 	// Update is called once per frame
 	public void Update () {
 		// Delta is milliseconds of game time: real frame time times time scale.
-		delta = Time.deltaTime * 1000 * Time.timeScale;
+		delta = ControlScript.delta = Time.deltaTime * 1000 * Time.timeScale;
 
 		if(Input.GetButtonDown(restartButton))
 		{
@@ -177,7 +177,7 @@ public class VehicleMenu : MonoBehaviour {
 	
 	public void FixedUpdate()
 	{
-		fixedDelta = Time.fixedDeltaTime * 100;
+		fixedDelta = ControlScript.fixedDelta = Time.fixedDeltaTime * 100;
 	}
 
 	public void OnGUI()
@@ -239,7 +239,7 @@ public class VehicleMenu : MonoBehaviour {
 					QualitySettings.SetQualityLevel((QualitySettings.GetQualityLevel() == 0) ? 1 : 0);
 				
 				if(GUI.Button(new Rect(ViewHelper.NormalViewPos(new Vector2(0.02f,0.8f)).x, ViewHelper.NormalViewPos(new Vector2(0.02f,0.8f)).y, ViewHelper.NormalViewPos(new Vector2(0.15f, 0.04f)).x, ViewHelper.NormalViewPos(new Vector2(0.15f, 0.05f)).y), !metricUnits ? "Units: Imperial" : "Units: Metric"))
-					metricUnits = !metricUnits;
+					metricUnits = ControlScript.metricUnits = !metricUnits;
 	
 				// vehicleIndex is never reset, but vehicle becomes set here, so the menu block and
 				// this spawn run only once.
