@@ -49,7 +49,7 @@ namespace UnityEngine {
 			Clear();
 			Time.Reset();
 			Input.Reset();
-			GUI.Reset();
+			GUI.EndFrame();
 			fixedClock = 0;
 			Application.loadedLevel = index;
 			levels[index]();
@@ -306,7 +306,8 @@ namespace UnityEngine {
 
 	/// <summary>
 	/// A button answers true when the host clicked its text in this frame; a slider answers the
-	/// value the host set for the label drawn before it, else the value passed in.
+	/// value the host dragged it to in this frame, found by the label drawn before it, else the
+	/// value passed in.
 	/// </summary>
 	public static class GUI {
 		static readonly HashSet<string> clicked = new HashSet<string>();
@@ -324,12 +325,8 @@ namespace UnityEngine {
 
 		internal static void EndFrame () {
 			clicked.Clear();
-			lastLabel = null;
-		}
-
-		internal static void Reset () {
-			EndFrame();
 			sliders.Clear();
+			lastLabel = null;
 		}
 	}
 
