@@ -7,7 +7,7 @@ using UnityEngine;
 /// the units option and "Bike", jump with Boost held and land, printing the HUD's texts.
 /// </summary>
 public static class Program {
-	const float step = 0.02f;
+	const float step = 0.01f;
 	static ControlScript control;
 	static VehicleMenu menu;
 
@@ -26,7 +26,7 @@ public static class Program {
 
 	static void RunGame () {
 		Host.Load(0);
-		for (int frame = 1; frame <= 400; frame++) {
+		for (int frame = 1; frame <= 800; frame++) {
 			float t = frame * step;
 			Input.SetAxis("Accel", t < 6 ? 1 : 0);
 			Input.SetButton("Boost", t >= 2 && t < 3);
@@ -35,7 +35,7 @@ public static class Program {
 				Scenes.Contact(car, t >= 4 && t < 5 ? null : Scenes.ground);
 			Host.Frame(step);
 			car = Vehicle(control.mainCam.GetComponent<CameraScript2>().target);
-			if (frame % 50 == 0 && car)
+			if (frame % 100 == 0 && car)
 				Console.WriteLine("t={0,4:F1}s position={1} forwardSpeed={2,6:F2} gear={3,2} drive={4,6:F2} boost={5:F3} boosting={6,-5} score={7,8:F1} motorTorque={8,7:F2}",
 					t, car.transform.position, car.forwardSpeed, car.gear, car.drive, car.boost, car.boosting, car.score, car.wheels[car.wheels.Length - 1].GetComponent<WheelCollider>().motorTorque);
 		}
@@ -51,14 +51,14 @@ public static class Program {
 		GUI.Click("Units: Imperial");
 		GUI.Click("Bike");
 		HUDScript hud = menu.hud.GetComponent<HUDScript>();
-		for (int frame = 1; frame <= 300; frame++) {
+		for (int frame = 1; frame <= 600; frame++) {
 			float t = frame * step;
 			Input.SetButton("Boost", t >= 2.2f && t < 3.5f);
 			VehicleParent car = Vehicle(menu.mainCam.GetComponent<CameraScript>().target);
 			if (car)
 				Scenes.Contact(car, t >= 2 && t < 4 ? null : Scenes.ground);
 			Host.Frame(step);
-			if (frame % 50 == 0)
+			if (frame % 100 == 0)
 				Console.WriteLine("t={0,4:F1}s speed={1,4} gear={2} stunt=\"{3}\" {4} {5} boosting={6}",
 					t, Text(hud.speedometer), Text(hud.gear), Text(hud.stuntScore), Text(hud.totalScore), Text(hud.tempScore), Vehicle(menu.mainCam.GetComponent<CameraScript>().target).boosting);
 		}

@@ -235,7 +235,7 @@ public class ControlScript2Tests {
 
 		Input.SetAxis("Accel", 1);
 		Input.SetAxis("Horizontal", 1);
-		Play.Run(car, 30);
+		Play.Run(car, 60);
 		Assert.True(Play.Wheel(car, 3).motorTorque > 0);
 		Assert.True(Play.Wheel(car, 0).steerAngle > 0);
 

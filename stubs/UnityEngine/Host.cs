@@ -58,7 +58,7 @@ namespace UnityEngine {
 		/// <summary>
 		/// Runs one frame of deltaTime seconds.
 		/// </summary>
-		public static void Frame (float deltaTime = 0.02f) {
+		public static void Frame (float deltaTime = 0.01f) {
 			inFrame = true;
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime * Time.timeScale;
@@ -91,7 +91,7 @@ namespace UnityEngine {
 			Input.EndFrame();
 		}
 
-		public static void Frames (int count, float deltaTime = 0.02f) {
+		public static void Frames (int count, float deltaTime = 0.01f) {
 			for (int i = 0; i < count; i++)
 				Frame(deltaTime);
 		}
