@@ -272,6 +272,7 @@ public class ScoreTests {
 		Assert.True(car.tempScore > 0);
 		Assert.True(car.airDistance > 5);
 		Assert.Equal(0, car.score);
+		Play.Run(car, 1);
 		float air = car.tempScore;
 		float boost = car.boost;
 		car.boostChain = 2;

@@ -69,10 +69,11 @@ namespace UnityEngine {
 			while (Time.fixedDeltaTime > 0 && fixedClock >= Time.fixedDeltaTime - 1E-07) {
 				fixedClock -= Time.fixedDeltaTime;
 				Broadcast("FixedUpdate");
-				foreach (GameObject go in Live())
-					foreach (Component c in go.components)
-						if (c is Rigidbody body)
-							body.transform.position += body.velocity * Time.fixedDeltaTime;
+				foreach (Component c in Scene())
+					if (c is Rigidbody body)
+						body.transform.position += body.velocity * Time.fixedDeltaTime;
+					else if (c is WheelCollider wheel)
+						wheel.Simulate();
 			}
 			Broadcast("Update");
 			Broadcast("OnGUI");
@@ -101,6 +102,10 @@ namespace UnityEngine {
 				foreach (Component c in go.components.ToArray())
 					if (c)
 						yield return c;
+		}
+
+		internal static GameObject Find (string name) {
+			return Array.Find(Live(), go => go.name == name);
 		}
 
 		internal static void QueueLoad (int index) { levelToLoad = index; }

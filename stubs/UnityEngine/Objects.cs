@@ -80,6 +80,8 @@ namespace UnityEngine {
 		}
 		public T GetComponent<T> () where T : Component { return (T)GetComponent(typeof(T)); }
 
+		public static GameObject Find (string name) { return Host.Find(name); }
+
 		/// <summary>
 		/// Calls the method on every component that declares it, public or not.
 		/// </summary>
@@ -125,6 +127,9 @@ namespace UnityEngine {
 				rotation = r;
 			}
 		}
+
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild (int index) { return children[index]; }
 
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 

@@ -149,15 +149,19 @@ namespace UnityEngine {
 		public WheelFrictionCurve sidewaysFriction;
 
 		/// <summary>
-		/// The ground contact the host gives the wheel; null while it is in the air.
+		/// The ground contact the host gives the wheel, null for none; like Unity's contacts it
+		/// takes effect at the next physics step, after FixedUpdate.
 		/// </summary>
 		public WheelHit? ground;
+		WheelHit? contact;
 
-		public bool isGrounded { get { return ground.HasValue; } }
+		internal void Simulate () { contact = ground; }
+
+		public bool isGrounded { get { return contact.HasValue; } }
 
 		public bool GetGroundHit (out WheelHit hit) {
-			hit = ground ?? default(WheelHit);
-			return ground.HasValue;
+			hit = contact ?? default(WheelHit);
+			return contact.HasValue;
 		}
 
 		public override Bounds bounds { get { return Box(Vector3.zero, Vector3.one * radius); } }
