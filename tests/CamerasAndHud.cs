@@ -2,23 +2,11 @@ using UnityEngine;
 using Xunit;
 
 public class CameraTests {
-	static VehicleMenu menu;
-
-	static VehicleParent Spawn () {
-		Host.Level(1, () => menu = Scenes.Menu());
-		Host.Load(1);
-		Host.Frame();
-		GUI.Click("RWD Car");
-		Host.Frame();
-		VehicleParent car = Play.Car(menu.mainCam.GetComponent<CameraScript>().target);
-		Play.Run(car, 1);
-		return car;
-	}
 
 	[Fact]
 	public void TheRigFollowsTheCarAndTheButtonsChangeModeAndPosition () {
-		VehicleParent car = Spawn();
-		Transform cam = menu.mainCam;
+		VehicleParent car = Play.Menu();
+		Transform cam = Play.menu.mainCam;
 		CameraScript rig = cam.GetComponent<CameraScript>();
 		car.rigidbody.velocity = car.transform.forward * 10;
 		Play.Run(car, 100);
@@ -45,15 +33,15 @@ public class CameraTests {
 
 	[Fact]
 	public void ACrashZoomsInAndAnOccludingTriggerPullsTheCameraIn () {
-		VehicleParent car = Spawn();
-		CameraScript rig = menu.mainCam.GetComponent<CameraScript>();
+		VehicleParent car = Play.Menu();
+		CameraScript rig = Play.menu.mainCam.GetComponent<CameraScript>();
 		float distance = rig.distance;
 		car.crashing = true;
 		car.hitSource.Play();
 		Play.Run(car, 1);
 		Assert.Equal(distance - 1, rig.distance, 3);
 
-		Transform cam = menu.mainCam;
+		Transform cam = Play.menu.mainCam;
 		Vector3 between = (cam.position + car.transform.position) * 0.5f;
 		BoxCollider wall = new GameObject("Wall").AddComponent<BoxCollider>();
 		wall.transform.position = between;
@@ -77,25 +65,14 @@ public class CameraTests {
 }
 
 public class HudTests {
-	static VehicleMenu menu;
-
 	static string Text (Transform t) {
 		return t.GetComponent<TextMesh>().text;
 	}
 
-	static VehicleParent Spawn () {
-		Host.Level(1, () => menu = Scenes.Menu());
-		Host.Load(1);
-		Host.Frame();
-		GUI.Click("RWD Car");
-		Host.Frame();
-		return Play.Car(menu.mainCam.GetComponent<CameraScript>().target);
-	}
-
 	[Fact]
 	public void TheHudShowsSpeedInTheChosenUnitsGearScoreAndTheSizeSlider () {
-		VehicleParent car = Spawn();
-		HUDScript hud = menu.hud.GetComponent<HUDScript>();
+		VehicleParent car = Play.Menu();
+		HUDScript hud = Play.menu.hud.GetComponent<HUDScript>();
 		car.rigidbody.velocity = car.transform.forward * 10;
 		Play.Run(car, 2);
 		Assert.Equal("22", Text(hud.speedometer));
@@ -118,6 +95,11 @@ public class HudTests {
 		Play.Run(car, 1);
 		Assert.Equal("R", Text(hud.gear));
 
+		car.boost = 0.5f;
+		Play.Run(car, 1);
+		Assert.True(hud.boostMeter.renderer.material.GetFloat("_Cutoff") > 0);
+		Assert.Equal(0.5f, hud.rpmMeter.renderer.material.GetFloat("_Cutoff"), 3);
+
 		GUI.SetSlider("HUD Size", 4);
 		Play.Run(car, 1);
 		Assert.Equal(4, hud.cam.orthographicSize);
@@ -125,8 +107,8 @@ public class HudTests {
 
 	[Fact]
 	public void StuntTextShowsDriftsJumpsAndCrashes () {
-		VehicleParent car = Spawn();
-		HUDScript hud = menu.hud.GetComponent<HUDScript>();
+		VehicleParent car = Play.Menu();
+		HUDScript hud = Play.menu.hud.GetComponent<HUDScript>();
 		car.rigidbody.velocity = car.transform.forward * 10 + car.transform.right * 5;
 		Play.Run(car, 20);
 		Assert.StartsWith("Drift: ", Text(hud.stuntScore));

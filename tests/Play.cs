@@ -9,6 +9,7 @@ using Xunit;
 /// </summary>
 static class Play {
 	public static ControlScript control;
+	public static VehicleMenu menu;
 
 	/// <summary>
 	/// The game's scene, run until the spawned car has started and touched the ground.
@@ -22,6 +23,20 @@ static class Play {
 		Host.Frame();
 		VehicleParent car = Car(ControlScript.cam.GetComponent<CameraScript2>().target);
 		Run(car, 2);
+		return car;
+	}
+
+	/// <summary>
+	/// The menu scene with the RWD car clicked and spawned.
+	/// </summary>
+	public static VehicleParent Menu () {
+		Host.Level(1, () => menu = Scenes.Menu());
+		Host.Load(1);
+		Host.Frame();
+		GUI.Click("RWD Car");
+		Host.Frame();
+		VehicleParent car = Car(menu.mainCam.GetComponent<CameraScript>().target);
+		Run(car, 1);
 		return car;
 	}
 
