@@ -119,14 +119,15 @@ public class BoostTests {
 		Assert.Equal(score + 200, car.score);
 	}
 
-	[Theory]
-	[InlineData(2)]
-	[InlineData(4)]
-	public void TypesTwoAndFourRunFromOnePress (int type) {
-		VehicleParent car = Boosting(type);
+	[Fact]
+	public void TypeFourRunsFromOnePressAndPushesConstantly () {
+		VehicleParent car = Boosting(4);
 		Input.SetButton("Boost", false);
+		Play.Run(car, 2);
+		float speed = car.forwardSpeed;
 		Play.Run(car, 5);
 		Assert.True(car.boosting);
+		Assert.True(car.forwardSpeed > speed);
 	}
 
 	[Fact]

@@ -88,7 +88,6 @@ namespace UnityEngine {
 
 	public class Renderer : Component {
 		Material shared;
-		public bool enabled = true;
 
 		public Material material {
 			get { return shared ?? (shared = new Material()); }

@@ -17,7 +17,6 @@ namespace UnityEngine {
 		public Vector3 angularVelocity;
 		public Vector3 centerOfMass;
 		public float mass = 1;
-		public float drag;
 		public float angularDrag = 0.05f;
 		public RigidbodyConstraints constraints;
 
@@ -61,7 +60,6 @@ namespace UnityEngine {
 
 	public class Collider : Component {
 		PhysicMaterial shared;
-		public bool enabled = true;
 
 		public PhysicMaterial material {
 			get { return shared ?? (shared = new PhysicMaterial()); }
@@ -123,18 +121,13 @@ namespace UnityEngine {
 	}
 
 	public struct WheelFrictionCurve {
-		public float extremumSlip;
 		public float extremumValue;
-		public float asymptoteSlip;
-		public float asymptoteValue;
-		public float stiffness;
 	}
 
 	public struct WheelHit {
 		public Collider collider;
 		public Vector3 point;
 		public Vector3 normal;
-		public float forwardSlip;
 		public float sidewaysSlip;
 	}
 
@@ -193,7 +186,7 @@ namespace UnityEngine {
 			hitInfo = default(RaycastHit);
 			bool found = false;
 			foreach (Collider c in Colliders())
-				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(new Ray(origin, direction), out RaycastHit hit, maxDistance) && (!found || hit.distance < hitInfo.distance)) {
+				if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(new Ray(origin, direction), out RaycastHit hit, maxDistance) && (!found || hit.distance < hitInfo.distance)) {
 					hitInfo = hit;
 					found = true;
 				}
