@@ -92,11 +92,6 @@ namespace UnityEngine {
 			Input.EndFrame();
 		}
 
-		public static void Frames (int count, float deltaTime = 0.01f) {
-			for (int i = 0; i < count; i++)
-				Frame(deltaTime);
-		}
-
 		internal static IEnumerable<Component> Scene () {
 			foreach (GameObject go in Live())
 				foreach (Component c in go.components.ToArray())
