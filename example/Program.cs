@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The start. `game` (the default) runs the game's scene: hold Accel, then Boost, then leave the
 /// ground and land, printing the vehicle each simulated second. `menu` runs the menu scene: click
-/// the units option and "Bike", jump with Boost held and land, printing the HUD's texts.
+/// the units option and "Bike", hold Accel and some steer, jump with Boost held and land, printing
+/// the HUD's texts and the wheels' torque and steer.
 /// </summary>
 public static class Program {
 	const float step = 0.01f;
@@ -53,14 +54,17 @@ public static class Program {
 		HUDScript hud = menu.hud.GetComponent<HUDScript>();
 		for (int frame = 1; frame <= 600; frame++) {
 			float t = frame * step;
+			Input.SetAxis("Accel", t < 2 ? 1 : 0);
+			Input.SetAxis("Horizontal", t < 2 ? 0.5f : 0);
 			Input.SetButton("Boost", t >= 2.2f && t < 3.5f);
 			VehicleParent car = Vehicle(menu.mainCam.GetComponent<CameraScript>().target);
 			if (car)
 				Scenes.Contact(car, t >= 2 && t < 4 ? null : Scenes.ground);
 			Host.Frame(step);
 			if (frame % 100 == 0)
-				Console.WriteLine("t={0,4:F1}s speed={1,4} gear={2} stunt=\"{3}\" {4} {5} boosting={6}",
-					t, Text(hud.speedometer), Text(hud.gear), Text(hud.stuntScore), Text(hud.totalScore), Text(hud.tempScore), Vehicle(menu.mainCam.GetComponent<CameraScript>().target).boosting);
+				Console.WriteLine("t={0,4:F1}s speed={1,4} gear={2} stunt=\"{3}\" {4} {5} boosting={6} motorTorque={7,6:F2} steerAngle={8,5:F2}",
+					t, Text(hud.speedometer), Text(hud.gear), Text(hud.stuntScore), Text(hud.totalScore), Text(hud.tempScore), car.boosting,
+					car.wheels[car.wheels.Length - 1].GetComponent<WheelCollider>().motorTorque, car.wheels[0].GetComponent<WheelCollider>().steerAngle);
 		}
 	}
 }

@@ -134,6 +134,15 @@ public class MenuTests {
 		Assert.Equal(0.005f, Time.fixedDeltaTime, 5);
 		Play.Run(bike, 60);
 		Assert.True(bike.oneGrounded);
+		Input.SetAxis("Accel", 1);
+		Input.SetAxis("Horizontal", 1);
+		Play.Run(bike, 50);
+		Assert.True(Play.Wheel(bike, 1).motorTorque > 0);
+		Assert.True(Play.Wheel(bike, 0).steerAngle > 0);
+		Input.SetAxis("Accel", 0);
+		Input.SetAxis("Brake", 1);
+		Play.Run(bike, 10);
+		Assert.True(Play.Wheel(bike, 1).brakeTorque > 0);
 
 		bike.transform.position = new Vector3(0, -400, 0);
 		Host.Frame();
@@ -179,8 +188,10 @@ public class ControlScript1Tests {
 		Assert.Equal(control.mainCam, ControlScript.cam);
 		Vector3 camera = control.mainCam.position;
 		car.rigidbody.velocity = car.transform.forward * 10;
+		Input.SetAxis("Accel", 1);
 		Play.Run(car, 20);
 		Assert.True(car.forwardSpeed > 9);
+		Assert.True(Play.Wheel(car, 3).motorTorque > 0);
 		Assert.True(Vector3.Distance(camera, control.mainCam.position) > 1);
 
 		GUI.SetSlider("Time Scale", 0.25f);

@@ -59,7 +59,11 @@ public class BKP_ControlScript1 : UnityEngine.MonoBehaviour { [System.NonSeriali
          newVehicle.rigidbody.MoveRotation(UnityEngine.Quaternion.LookRotation(spawnRot, UnityEngine.Vector3.up));
          newVehicle.rigidbody.velocity = UnityEngine.Vector3.zero;
          newVehicle.rigidbody.angularVelocity = UnityEngine.Vector3.zero; }
-     }}
+     }
+     ControlScript.globalAnalog.x = UnityEngine.Input.GetAxis(flipAxisStatic)*(1+UnityEngine.Mathf.Abs(UnityEngine.Input.GetAxis(steerAxisStatic)));
+     ControlScript.globalAccel = UnityEngine.Input.GetAxis(accelAxisStatic);
+     ControlScript.globalBrake = UnityEngine.Input.GetAxis(brakeAxisStatic);
+     if (newVehicle && !((VehicleParent)newVehicle.GetComponent(typeof(VehicleParent))).ai) ((VehicleParent)newVehicle.GetComponent(typeof(VehicleParent))).steerInput = UnityEngine.Input.GetAxis(steerAxisStatic); }
     
     /// <summary>
     /// Holds the fixed step times 100, so the default 0.01 s step gives 1. Because OnGUI ties the

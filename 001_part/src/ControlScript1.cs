@@ -171,6 +171,9 @@ public class ControlScript1 : MonoBehaviour
 			newVehicle = (GameObject)GameObject.Instantiate(vehicles[0], spawnPointSet, Quaternion.LookRotation(spawnRotation, Vector3.up));
 			(cam.GetComponent(typeof(CameraScript2)) as CameraScript2).target = newVehicle.transform;
 		}
+		ControlScript.globalAnalog.x = Input.GetAxis(flipAxisStatic) * (1 + Mathf.Abs(Input.GetAxis(steerAxisStatic)));
+		ControlScript.globalAccel = Input.GetAxis(accelAxisStatic);
+		ControlScript.globalBrake = Input.GetAxis(brakeAxisStatic);
 	}
 	
 	public virtual void FixedUpdate ()

@@ -173,6 +173,12 @@ public class VehicleMenu : MonoBehaviour {
 				newVehicle.rigidbody.velocity = Vector3.zero;
 				newVehicle.rigidbody.angularVelocity = Vector3.zero;
 			}
+
+		ControlScript.globalAnalog.x = Input.GetAxis(flipAxisStatic) * (1 + Mathf.Abs(Input.GetAxis(steerAxisStatic)));
+		ControlScript.globalAccel = Input.GetAxis(accelAxisStatic);
+		ControlScript.globalBrake = Input.GetAxis(brakeAxisStatic);
+		if(newVehicle && !((VehicleParent)newVehicle.GetComponent(typeof(VehicleParent))).ai)
+			((VehicleParent)newVehicle.GetComponent(typeof(VehicleParent))).steerInput = Input.GetAxis(steerAxisStatic);
 	}
 	
 	public void FixedUpdate()
