@@ -91,6 +91,8 @@ public class WheelTests {
 		Assert.True(wheel.popped);
 		Assert.Equal(0.2f, wheel.wheelCol.radius);
 		Assert.Equal(0.4f, col.grip);
+		PhysicMaterial mat = col.wideCol.GetComponent<WheelEnhance>().mat;
+		Assert.Equal(0.4f * col.wideFric * 0.5f, mat.dynamicFriction2, 5);
 		Assert.Equal(0.4f, col.wideCol.height, 3);
 		Assert.Equal(0.1f, col.wideCol.radius, 3);
 		Assert.False(wheel.tire.gameObject.activeSelf);
@@ -106,6 +108,7 @@ public class WheelTests {
 		Assert.False(wheel.popped);
 		Assert.Equal(0.35f, wheel.wheelCol.radius);
 		Assert.Equal(1, col.grip);
+		Assert.Equal(col.initialGrip * col.wideFric * 0.5f, mat.dynamicFriction2, 5);
 		Assert.Equal(0.7f, col.wideCol.height, 3);
 		Assert.True(wheel.tire.gameObject.activeSelf);
 	}

@@ -612,6 +612,9 @@ public class CarWheelScript : MonoBehaviour
       {
          popped = true;
          wheelCol.radius = poppedRadius;
+         // A bare rim has 0.4 grip; FixTire restores the initial values.
+         wheelScript.grip = 0.4f;
+         wheelScript.sideGrip = 0.4f;
          if ((bool)wheelScript.wideCol && (bool)wheelScript.vertCol)
          {
             wheelScript.wideCol.height = ((WheelEnhance)((Component)wheelScript.wideCol).GetComponent(typeof(WheelEnhance))).poppedHeight;
@@ -625,9 +628,6 @@ public class CarWheelScript : MonoBehaviour
             ((WheelEnhance)((Component)wheelScript.wideCol).GetComponent(typeof(WheelEnhance))).mat.bounciness = 0f;
             ((WheelEnhance)((Component)wheelScript.vertCol).GetComponent(typeof(WheelEnhance))).mat.bounciness = 0f;
          }
-         // A bare rim has 0.4 grip; FixTire restores the initial values.
-         wheelScript.grip = 0.4f;
-         wheelScript.sideGrip = 0.4f;
          ((Component)tire).gameObject.SetActive(false);
          // skidding is cleared so the current mark ends and the next one uses the rim material.
          skidding = false;
@@ -647,6 +647,8 @@ public class CarWheelScript : MonoBehaviour
       {
          popped = false;
          wheelCol.radius = wheelScript.initialRadius;
+         wheelScript.grip = wheelScript.initialGrip;
+         wheelScript.sideGrip = wheelScript.initialSideGrip;
          if ((bool)wheelScript.wideCol && (bool)wheelScript.vertCol)
          {
             wheelScript.wideCol.radius = wheelScript.width;
@@ -660,8 +662,6 @@ public class CarWheelScript : MonoBehaviour
             ((WheelEnhance)((Component)wheelScript.wideCol).GetComponent(typeof(WheelEnhance))).mat.bounciness = 0.5f;
             ((WheelEnhance)((Component)wheelScript.vertCol).GetComponent(typeof(WheelEnhance))).mat.bounciness = 0.5f;
          }
-         wheelScript.grip = wheelScript.initialGrip;
-         wheelScript.sideGrip = wheelScript.initialSideGrip;
          ((Component)tire).gameObject.SetActive(true);
          skidding = false;
       }
