@@ -186,6 +186,42 @@ public static class Scenes {
 		return control;
 	}
 
+	/// <summary>
+	/// Level 2, the game's scene run by ControlScript1: ground, camera and a four-wheel car.
+	/// </summary>
+	public static ControlScript1 Game1 () {
+		Ground();
+		ControlScript1 control = new GameObject("Control").AddComponent<ControlScript1>();
+		control.vehicles = new[] { Car(4) };
+		control.mainCam = MainCamera();
+		control.spawnPointSet = new Vector3(0, 0.8f, 0);
+		control.tireMarkObject = TireMark();
+		return control;
+	}
+
+	/// <summary>
+	/// Level 3, the game's scene run by ControlScript2: ground, camera, a four-wheel car, its touch
+	/// controls, the HUD and a title that noMenu hides.
+	/// </summary>
+	public static ControlScript2 Game2 () {
+		Ground();
+		GameObject touch = new GameObject("Touch Controls");
+		ControlScript2 control = new GameObject("Control").AddComponent<ControlScript2>();
+		control.vehicles = new[] { Car(4) };
+		control.mainCam = MainCamera();
+		control.spawnPointSet = new Vector3(0, 0.8f, 0);
+		control.tireMarkObject = TireMark();
+		control.hud = Hud().transform;
+		control.title = new GameObject("Title");
+		control.noMenu = true;
+		control.useMetricUnits = true;
+		control.steerTouch = touch.AddComponent<VCDPadPlaymakerUpdater>();
+		control.accelButtonTouch = touch.AddComponent<VCButtonPlaymakerUpdater>();
+		control.brakeButtonTouch = touch.AddComponent<VCButtonPlaymakerUpdater>();
+		control.ebrakeButtonTouch = touch.AddComponent<VCButtonPlaymakerUpdater>();
+		return control;
+	}
+
 	public static readonly string[] menuVehicles = { "RWD Car", "FWD Car", "Bike", "MonoWheel", "4WD Truck", "Limousine", "Small Car", "Monster Truck", "3 Wheeler #1", "3 Wheeler #2", "Dragster", "Tank", "Double Bus" };
 
 	/// <summary>
@@ -211,11 +247,14 @@ public static class Scenes {
 	/// <summary>
 	/// The host's physics for the wheels: each touches the ground under it (null: all in the air),
 	/// with the sideways slip and rpm that its motion over the ground gives; a grounded body stops
-	/// sinking, pitching and rolling.
+	/// sinking, pitching and rolling, and one sunk below the surface is lifted until its lowest
+	/// wheel rests on it.
 	/// </summary>
 	public static void Contact (VehicleParent car, Collider surface) {
+		float lowest = float.MaxValue;
 		foreach (Transform w in car.wheels) {
 			WheelCollider wheel = w.GetComponent<WheelCollider>();
+			lowest = Mathf.Min(lowest, w.position.y - wheel.radius);
 			if (surface == null) {
 				wheel.ground = null;
 				continue;
@@ -229,6 +268,8 @@ public static class Scenes {
 			Rigidbody body = car.rigidbody;
 			body.velocity = new Vector3(body.velocity.x, Mathf.Max(0, body.velocity.y), body.velocity.z);
 			body.angularVelocity = car.transform.up * Vector3.Dot(body.angularVelocity, car.transform.up);
+			if (lowest < surface.bounds.max.y)
+				car.transform.position += Vector3.up * (surface.bounds.max.y - lowest);
 		}
 	}
 }
