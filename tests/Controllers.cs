@@ -174,14 +174,7 @@ public class ControlScript1Tests {
 
 	[Fact]
 	public void ItSpawnsTheFirstVehicleTheCameraFollowsAndItRespawnsAndRestarts () {
-		Host.Level(2, () => {
-			Scenes.Ground();
-			control = new GameObject("Control").AddComponent<ControlScript1>();
-			control.vehicles = new[] { Scenes.Car(4) };
-			control.mainCam = Scenes.MainCamera();
-			control.spawnPointSet = new Vector3(0, 0.8f, 0);
-			control.tireMarkObject = Scenes.TireMark();
-		});
+		Host.Level(2, () => control = Scenes.Game1());
 		Host.Load(2);
 		Host.Frame();
 		VehicleParent car = Play.Car(control.mainCam.GetComponent<CameraScript2>().target);
@@ -213,22 +206,8 @@ public class ControlScript2Tests {
 
 	static VehicleParent Load (bool touch) {
 		Host.Level(3, () => {
-			Scenes.Ground();
-			control = new GameObject("Control").AddComponent<ControlScript2>();
-			control.vehicles = new[] { Scenes.Car(4) };
-			control.mainCam = Scenes.MainCamera();
-			control.spawnPointSet = new Vector3(0, 0.8f, 0);
-			control.tireMarkObject = Scenes.TireMark();
-			control.hud = Scenes.Hud().transform;
-			control.title = new GameObject("Title");
-			control.noMenu = true;
-			control.useMetricUnits = true;
+			control = Scenes.Game2();
 			control.useMobileInput = touch;
-			GameObject buttons = new GameObject("Touch Controls");
-			control.steerTouch = buttons.AddComponent<VCDPadPlaymakerUpdater>();
-			control.accelButtonTouch = buttons.AddComponent<VCButtonPlaymakerUpdater>();
-			control.brakeButtonTouch = buttons.AddComponent<VCButtonPlaymakerUpdater>();
-			control.ebrakeButtonTouch = buttons.AddComponent<VCButtonPlaymakerUpdater>();
 		});
 		Host.Load(3);
 		Host.Frame();
