@@ -29,6 +29,7 @@ public class ControlScriptTests {
 		Time.timeScale = 0.5f;
 		Host.Frame();
 		Assert.Equal(0.005f, Time.fixedDeltaTime, 5);
+		Assert.Equal(5, ControlScript.delta, 3);
 
 		ControlScript before = Play.control;
 		Play.Press("Restart");
@@ -134,6 +135,7 @@ public class MenuTests {
 		Assert.Equal(0.005f, Time.fixedDeltaTime, 5);
 		Play.Run(bike, 60);
 		Assert.True(bike.oneGrounded);
+		Assert.Equal(5, ControlScript.delta, 3);
 		Input.SetAxis("Accel", 1);
 		Input.SetAxis("Horizontal", 1);
 		Play.Run(bike, 50);
@@ -192,6 +194,7 @@ public class ControlScript1Tests {
 		Assert.Equal(0.0025f, Time.fixedDeltaTime, 5);
 		car.transform.position = new Vector3(0, -400, 0);
 		Host.Frame();
+		Assert.Equal(2.5f, ControlScript.delta, 3);
 		Play.Near(control.spawnPointSet, car.transform.position);
 		ControlScript1 before = control;
 		Play.Press("Restart");

@@ -41,7 +41,7 @@ public class BKP_ControlScript1 : UnityEngine.MonoBehaviour { [System.NonSeriali
      // Converts the last frame's seconds to milliseconds and scales them by the time scale. At 60
      // fps (about 0.0167 s) with a time scale of 0.5, this gives about 8.3. Other scripts read
      // this shared static, so it changes once per rendered frame.
-     delta = ControlScript.delta = UnityEngine.Time.deltaTime*1000*UnityEngine.Time.timeScale;
+     delta = ControlScript.delta = UnityEngine.Time.deltaTime*1000;
      if (UnityEngine.Input.GetButtonDown(restartButton)){
        // Sets the time scale back to 1 before reloading, because the time scale is global and
        // would otherwise carry the slider's value into the reloaded scene.

@@ -181,7 +181,7 @@ public class ControlScript : MonoBehaviour
 	{
 		// Delta is milliseconds scaled by time scale, e.g. 16.7 ms at 0.5 scale gives about 8.3;
 		// frameDelta ignores time scale.
-		delta = Time.deltaTime * 1000 * Time.timeScale;
+		delta = Time.deltaTime * 1000;
 		frameDelta = Time.deltaTime * 1000;
 
 		// Reset is dereferenced without a null check, so the touch reset button must be assigned

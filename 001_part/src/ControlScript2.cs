@@ -167,7 +167,7 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 	public virtual void Update () { 
 		// Milliseconds scaled by time scale, so it is zero while paused; at 60 fps and scale 1 it
 		// is about 16.7.
-		delta = ControlScript.delta = UnityEngine.Time.deltaTime * 1000 * UnityEngine.Time.timeScale; 
+		delta = ControlScript.delta = UnityEngine.Time.deltaTime * 1000; 
 		// Unscaled milliseconds per frame, still counting while time scale is zero.
 		frameDelta = ControlScript.frameDelta = UnityEngine.Time.deltaTime * 1000;
 		// Reads the instance field, not the static copy used for the other bindings.

@@ -154,7 +154,7 @@ public class VehicleMenu : MonoBehaviour {
 	// Update is called once per frame
 	public void Update () {
 		// Delta is milliseconds of game time: real frame time times time scale.
-		delta = ControlScript.delta = Time.deltaTime * 1000 * Time.timeScale;
+		delta = ControlScript.delta = Time.deltaTime * 1000;
 
 		if(Input.GetButtonDown(restartButton))
 		{

@@ -56,12 +56,12 @@ namespace UnityEngine {
 		}
 
 		/// <summary>
-		/// Runs one frame of deltaTime seconds.
+		/// Runs one frame of deltaTime real seconds; Time.deltaTime is scaled by timeScale, as Unity's is.
 		/// </summary>
 		public static void Frame (float deltaTime = 0.01f) {
 			inFrame = true;
-			Time.deltaTime = deltaTime;
-			Time.time += deltaTime * Time.timeScale;
+			Time.deltaTime = deltaTime * Time.timeScale;
+			Time.time += Time.deltaTime;
 			foreach (GameObject go in Live())
 				Awaken(go);
 			StartPending();
