@@ -128,6 +128,12 @@ public class BoostTests {
 		Play.Run(car, 5);
 		Assert.True(car.boosting);
 		Assert.True(car.forwardSpeed > speed);
+
+		Play.Run(car, 2, air: true);
+		car.OnCollisionEnter(CrashTests.Hit(car, car.GetComponent<BoxCollider>(), CrashTests.Wall(), new Vector3(0, 0, -10)));
+		Play.Run(car, 1, air: true);
+		Assert.True(car.crashing);
+		Assert.False(car.boosting);
 	}
 
 	[Fact]
@@ -164,14 +170,14 @@ public class AirTests {
 }
 
 public class CrashTests {
-	static Collision Hit (VehicleParent car, Collider ours, Collider other, Vector3 relativeVelocity) {
+	internal static Collision Hit (VehicleParent car, Collider ours, Collider other, Vector3 relativeVelocity) {
 		return new Collision {
 			relativeVelocity = relativeVelocity,
 			contacts = new[] { new ContactPoint { thisCollider = ours, otherCollider = other, point = car.transform.position + car.transform.forward * 1.8f, normal = -car.transform.forward } }
 		};
 	}
 
-	static BoxCollider Wall (string tag = "Untagged") {
+	internal static BoxCollider Wall (string tag = "Untagged") {
 		BoxCollider wall = new GameObject("Wall").AddComponent<BoxCollider>();
 		wall.tag = tag;
 		return wall;

@@ -1569,7 +1569,7 @@ public class VehicleParent : MonoBehaviour
 			wantsToBoost = true;
 		}
 		// Types 2 and 4 run from one press: releasing does not stop a running boost. They end on
-		// ignition loss or an empty tank.
+		// ignition loss, a crash or an empty tank.
 		bool boostNotHeld;
 		if (boostType != 2 && boostType != 4)
 		{
@@ -1577,7 +1577,7 @@ public class VehicleParent : MonoBehaviour
 		}
 		else
 		{
-			boostNotHeld = !ignition && !crashing && boostPower > 0 && boost > 0;
+			boostNotHeld = !(ignition && !crashing && boostPower > 0 && boost > 0);
 		}
 		if ((boostButtonUp && !((boostType == 2 || boostType == 4) && (boosting || !(boost > 0)))) || boostNotHeld)
 		{
