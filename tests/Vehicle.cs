@@ -235,6 +235,11 @@ public class CrashTests {
 		Host.Frame();
 		Assert.True(car.crashing);
 		Assert.True(car.crashSnd.isPlaying);
+
+		car = Play.Game(c => c.vehicles[0].GetComponent<VehicleParent>().crashSnd = null);
+		car.rigidbody.velocity = new Vector3(0, -12, 0);
+		Host.Frame();
+		Assert.True(car.crashing);
 	}
 }
 

@@ -916,7 +916,7 @@ public class VehicleParent : MonoBehaviour
 				// hitDieSpeed 10 gives 0.6.
 				if (wheelCollider.GetGroundHit(out hit) && wasGrounded && velMag * Vector3.Dot(-hit.normal, base.rigidbody.velocity.normalized) > hitDieSpeed)
 				{
-					if (!crashing)
+					if (!crashing && crashSnd != null)
 					{
 						crashSnd.Play();
 						crashSnd.pitch = Time.timeScale;
