@@ -546,7 +546,7 @@ public class BKP_CarWheelScript : MonoBehaviour
                 hitSnd.clip = tireSnd[Random.Range(0, tireSnd.Length)];
             hitSnd.Play();
             hitSnd.volume = Mathf.Clamp01(carScript.velMag * 0.1f) * 0.7f;
-            hitSnd.pitch = 0.6f + (hitSnd.volume * 0.4f) * Time.timeScale;
+            hitSnd.pitch = (0.6f + hitSnd.volume * 0.4f) * Time.timeScale;
             hitSnd.volume = hitSnd.volume * carScript.volumeFactor;
         }
         wasGrounded = wheelCol.isGrounded;

@@ -592,11 +592,11 @@ public class CarWheelScript : MonoBehaviour
          if (popped)
             hitSnd.clip = rimSnd;
          else
-            hitSnd.clip = tireSnd[(int)Mathf.Round(UnityEngine.Random.Range(0, tireSnd.Length - 1))];
+            hitSnd.clip = tireSnd[(int)Mathf.Round(UnityEngine.Random.Range(0, tireSnd.Length))];
          hitSnd.Play();
          hitSnd.volume = Mathf.Clamp01(carScript.velMag * 0.1f) * 0.7f;
          // The volume goes up to 0.7 at velMag 10, and the pitch rises with it.
-         hitSnd.pitch = 0.6f + hitSnd.volume * 0.4f * Time.timeScale;
+         hitSnd.pitch = (0.6f + hitSnd.volume * 0.4f) * Time.timeScale;
          hitSnd.volume *= carScript.volumeFactor;
       }
       wasGrounded = wheelCol.isGrounded;

@@ -118,7 +118,7 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 	public bool useMobileInput;
 	public virtual void Start () {
 		// Only used through the int cast when setting the target frame rate.
-		var disableFPSCap = System.Single.PositiveInfinity;
+		var disableFPSCap = -1;
 		// Copies the inspector bindings into statics so other scripts can read them without a
 		// reference to this component; scripts reading them before this Start runs see null names.
 		accelAxisStatic = ControlScript.accelAxisStatic = accelAxis; 
@@ -159,8 +159,7 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 			camScript = (CameraScript2)cam.GetComponent(typeof(CameraScript2));
 		if (hud)
 			hudScript = (HUDScript)hud.GetComponent(typeof(HUDScript));
-		// Casting positive infinity to int has no defined value in C#; the cap this sets depends
-		// on the runtime's conversion, not on a chosen frame rate.
+		// -1 is Unity's default target: the platform's own rate, with no cap on desktop.
 		UnityEngine.Application.targetFrameRate = (int)disableFPSCap;
 		SpawnVehicle();
 	}

@@ -59,8 +59,9 @@ public class WheelEnhance : MonoBehaviour
 		var camberEuler = transform.localEulerAngles;
 		camberEuler.z = camber;
 		transform.localEulerAngles = camberEuler;
-		// While braking, friction is grip*wideFric*0.5. For example, grip 2 and wideFric 1 give 1.
-		if (!(ControlScript.globalBrake <= 0)) {
+		// While braking with auto shift, friction is grip*wideFric*0.5. For example, grip 2 and
+		// wideFric 1 give 1. With manual shift it is grip*wideFric*0.3 times the brake.
+		if ((car.GetComponent (typeof(VehicleParent)) as VehicleParent).autoShift && !(ControlScript.globalBrake <= 0)) {
 			mat.dynamicFriction = ((transform.parent.GetComponent (typeof(CarWheelColScript)) as CarWheelColScript).grip * (transform.parent.GetComponent (typeof(CarWheelColScript)) as CarWheelColScript).wideFric) * 0.5f;
 			mat.staticFriction = ((transform.parent.GetComponent (typeof(CarWheelColScript)) as CarWheelColScript).grip * (transform.parent.GetComponent (typeof(CarWheelColScript)) as CarWheelColScript).wideFric) * 0.5f;
 			mat.frictionCombine = PhysicMaterialCombine.Average;

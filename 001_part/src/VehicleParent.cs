@@ -1345,7 +1345,7 @@ public class VehicleParent : MonoBehaviour
 		}
 		if (spinWhoosh != null)
 		{
-			rotDot = Mathf.Abs(Vector3.Dot(ControlScript.cam.position - base.transform.position, angVelRelative));
+			rotDot = Mathf.Abs(Vector3.Dot((ControlScript.cam.position - base.transform.position).normalized, angVelRelative));
 			// The whoosh plays once as alignment crosses 0.8, only airborne, spinning above √10
 			// and with camera pos 0.
 			if (!(rotDot <= 0.8f) && !(prevRotDot > 0.8f) && !(base.rigidbody.angularVelocity.sqrMagnitude <= 10) && !oneGrounded && ((CameraScript)camFollow.GetComponent(typeof(CameraScript))).pos == 0)
@@ -2164,7 +2164,7 @@ public class VehicleParent : MonoBehaviour
 					hitSource.transform.position = col.contacts[0].point;
 					hitSource.volume = Mathf.Clamp(Mathf.Max(5, col.relativeVelocity.sqrMagnitude) / 100, 0.1f, 1) * volumeFactor;
 					hitSource.pitch = (0.8f + UnityEngine.Random.Range(0f, 0.4f)) * Time.timeScale;
-					hitSource.clip = hits[(int)Mathf.Round(UnityEngine.Random.Range(0, hits.Length - 1))];
+					hitSource.clip = hits[(int)Mathf.Round(UnityEngine.Random.Range(0, hits.Length))];
 					hitSource.Play();
 				}
 				colTime = 20;
@@ -2180,10 +2180,10 @@ public class VehicleParent : MonoBehaviour
 					}
 					else
 					{
-						carWheelScript.hitSnd.clip = carWheelScript.tireSnd[(int)Mathf.Round(UnityEngine.Random.Range(0, carWheelScript.tireSnd.Length - 1))];
+						carWheelScript.hitSnd.clip = carWheelScript.tireSnd[(int)Mathf.Round(UnityEngine.Random.Range(0, carWheelScript.tireSnd.Length))];
 					}
 					carWheelScript.hitSnd.volume = Mathf.Clamp(Mathf.Max(5, col.relativeVelocity.sqrMagnitude) / 100, 0.1f, 1) * volumeFactor;
-					carWheelScript.hitSnd.pitch = 0.6f + carWheelScript.hitSnd.volume * 0.4f * Time.timeScale;
+					carWheelScript.hitSnd.pitch = (0.6f + carWheelScript.hitSnd.volume * 0.4f) * Time.timeScale;
 					carWheelScript.hitSnd.Play();
 				}
 			}
