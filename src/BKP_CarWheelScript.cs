@@ -134,7 +134,7 @@ public class BKP_CarWheelScript : MonoBehaviour
             {
                 // In the air, driven wheels spin toward the throttle signed by gear, unless the
                 // current target is already larger.
-                wheelLerp = Mathf.Abs(carScript.accelConstant) <= Mathf.Abs(wheelLerp) ? wheelLerp : carScript.accelConstant * (!carScript.autoShift ? Mathf.Sign((float)carScript.gear) : 1);
+                wheelLerp = Mathf.Abs(carScript.accelConstant) <= Mathf.Abs(wheelLerp) ? wheelLerp : carScript.accelConstant * (!carScript.autoShift ? Mathf.Sign(carScript.gear) : 1);
                 wheelLerpAmount = 0.5f;
             }
         }

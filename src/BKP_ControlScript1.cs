@@ -124,13 +124,13 @@ public class BKP_ControlScript1 : UnityEngine.MonoBehaviour { [System.NonSeriali
              ((VehicleParent)newVehicle.GetComponent(typeof(VehicleParent))).boostBurnRate = UnityEngine.Mathf.Max(3, ((VehicleParent)newVehicle.GetComponent(typeof(VehicleParent))).boostBurnRate);
              ((VehicleParent)newVehicle.GetComponent(typeof(VehicleParent))).boostPower = UnityEngine.Mathf.Max(2, ((VehicleParent)newVehicle.GetComponent(typeof(VehicleParent))).boostPower); }
          }
-         ((CameraScript)((UnityEngine.Component)cam).GetComponent(typeof(CameraScript))).target = newVehicle.transform;
-         ((CameraScript)((UnityEngine.Component)cam).GetComponent(typeof(CameraScript))).distance = ((CameraScript)((UnityEngine.Component)cam).GetComponent(typeof(CameraScript))).distance + ((VehicleParent)newVehicle.GetComponent(typeof(VehicleParent))).camZoom;
-         ((CameraScript)((UnityEngine.Component)cam).GetComponent(typeof(CameraScript))).Start();
+         ((CameraScript)cam.GetComponent(typeof(CameraScript))).target = newVehicle.transform;
+         ((CameraScript)cam.GetComponent(typeof(CameraScript))).distance = ((CameraScript)cam.GetComponent(typeof(CameraScript))).distance + ((VehicleParent)newVehicle.GetComponent(typeof(VehicleParent))).camZoom;
+         ((CameraScript)cam.GetComponent(typeof(CameraScript))).Start();
          if (hud) {
            hud.gameObject.SetActive(true);
-           ((HUDScript)((UnityEngine.Component)hud).GetComponent(typeof(HUDScript))).target = newVehicle.transform;
-           ((HUDScript)((UnityEngine.Component)hud).GetComponent(typeof(HUDScript))).Start();
+           ((HUDScript)hud.GetComponent(typeof(HUDScript))).target = newVehicle.transform;
+           ((HUDScript)hud.GetComponent(typeof(HUDScript))).Start();
          }
          if (title) { title.SetActive(false); }
        }

@@ -126,19 +126,19 @@ public class CarWheelScript : MonoBehaviour
    {
       // Start needs the collider script and the VehicleParent on car; a missing component throws
       // here, since the result is used at once.
-      wheelScript = (CarWheelColScript)((Component)wheelCol).GetComponent(typeof(CarWheelColScript));
-      carScript = (VehicleParent)((Component)car).GetComponent(typeof(VehicleParent));
+      wheelScript = (CarWheelColScript)wheelCol.GetComponent(typeof(CarWheelColScript));
+      carScript = (VehicleParent)car.GetComponent(typeof(VehicleParent));
       tireMarkQuality = ControlScript.tireMarkQuality;
       width = wheelScript.width;
       poppedRadius = wheelScript.poppedRadius;
-      if ((bool)spark)
+      if (spark)
       {
-         ((Component)((Component)spark).transform.parent).transform.parent = null;
-         sparkScr = (SparkScript)((Component)((Component)spark).transform.parent).GetComponent(typeof(SparkScript));
+         spark.transform.parent.parent = null;
+         sparkScr = (SparkScript)spark.transform.parent.GetComponent(typeof(SparkScript));
          sparkScr.target = transform;
       }
 
-      if ((bool)screech)
+      if (screech)
          screechClip = screech.clip;
       else
          doesSkid = false;
@@ -182,7 +182,7 @@ public class CarWheelScript : MonoBehaviour
       {
          // A driven wheel in the air spins at accelConstant when that is larger than the rpm-based
          // value; with manual shifting the gear sign gives reverse spin.
-         wheelLerp = (!(Mathf.Abs(carScript.accelConstant) <= Mathf.Abs(wheelLerp))) ? (carScript.accelConstant * (carScript.autoShift ? 1f : Mathf.Sign((float)carScript.gear))) : wheelLerp;
+         wheelLerp = (!(Mathf.Abs(carScript.accelConstant) <= Mathf.Abs(wheelLerp))) ? (carScript.accelConstant * (carScript.autoShift ? 1f : Mathf.Sign(carScript.gear))) : wheelLerp;
          wheelLerpAmount = 0.5f;
       }
 
@@ -214,7 +214,7 @@ public class CarWheelScript : MonoBehaviour
       // brakeTorque 60 gives forwardSkid 6, and the value is capped at 10.
       if (!(wheelCol.brakeTorque <= 70f * carScript.brake) && carScript.wheels.Length >= 3)
       {
-         if (!(((Component)car).rigidbody.velocity.magnitude <= 0.5f))
+         if (!(car.rigidbody.velocity.magnitude <= 0.5f))
          {
             forwardSkid = Mathf.Min(wheelCol.brakeTorque * 0.1f, 10f);
          }
@@ -241,17 +241,17 @@ public class CarWheelScript : MonoBehaviour
       if (!wheelCol.isGrounded || !doesSkid)
       {
          skidding = false;
-         if ((bool)screech)
-            ((Behaviour)screech).enabled = false;
+         if (screech)
+            screech.enabled = false;
       }
       else
-         ((Behaviour)screech).enabled = true;
+         screech.enabled = true;
       if (skidding && skidTimer == 0f)
       {
          // The mark width shrinks when the car moves at an angle to the wheel, but never below 0.7
          // of it, or 0.3 on a bare rim.
-         dirDot = Mathf.Max(popped ? 0.3f : 0.7f, Mathf.Abs(Vector3.Dot(((Component)car).rigidbody.velocity.normalized, ((Component)wheelCol).transform.forward)));
-         normDir = ((Component)carScript.norm).transform.TransformDirection(new Vector3(carScript.sideSpeed, 0f, carScript.forwardSpeed));
+         dirDot = Mathf.Max(popped ? 0.3f : 0.7f, Mathf.Abs(Vector3.Dot(car.rigidbody.velocity.normalized, wheelCol.transform.forward)));
+         normDir = carScript.norm.transform.TransformDirection(new Vector3(carScript.sideSpeed, 0f, carScript.forwardSpeed));
          if (!screech.isPlaying)
          {
             screech.Play();
@@ -261,7 +261,7 @@ public class CarWheelScript : MonoBehaviour
          }
          // slip is capped at 0.5, so volume (slip*2) peaks at 1 and pitch at 1.5.
          slip = Mathf.Clamp(slip, 0f, 0.5f);
-         ((Behaviour)screech).enabled = true;
+         screech.enabled = true;
          screech.volume = Mathf.Lerp(screech.volume, slip * 2f, Mathf.Max(0.1f, slip) * fixedDelta) * Mathf.Max(0.3f, carScript.volumeFactor * 0.9f);
          targetPitch = Mathf.Lerp(targetPitch, 0.5f + slip * 2f, 0.1f * fixedDelta);
          screech.pitch = targetPitch * Time.timeScale;
@@ -269,23 +269,23 @@ public class CarWheelScript : MonoBehaviour
          {
             // A mark is parented to the surface it is drawn on, so it moves with that surface;
             // when the contact changes to another surface the current mark ends.
-            curTireObj = ((Component)wheelHit.collider).transform;
-            curMark = (Transform)UnityEngine.Object.Instantiate(ControlScript.tireMark, ((Component)wheelCol).transform.position + ((Component)wheelCol).transform.up * (0f - wheelCol.radius), Quaternion.identity);
+            curTireObj = wheelHit.collider.transform;
+            curMark = (Transform)UnityEngine.Object.Instantiate(ControlScript.tireMark, wheelCol.transform.position + wheelCol.transform.up * (0f - wheelCol.radius), Quaternion.identity);
             curMark.parent = curTireObj;
             if (popped)
             {
-               ((Component)curMark).renderer.material = ((TireMarkScript)((Component)curMark).GetComponent(typeof(TireMarkScript))).rimMaterial;
+               curMark.renderer.material = ((TireMarkScript)curMark.GetComponent(typeof(TireMarkScript))).rimMaterial;
                screech.clip = rimScrape;
                width = wheelScript.rimWidth;
             }
             else
             {
-               ((TireMarkScript)((Component)curMark).GetComponent(typeof(TireMarkScript))).isSmooth = isSmooth;
+               ((TireMarkScript)curMark.GetComponent(typeof(TireMarkScript))).isSmooth = isSmooth;
                screech.clip = screechClip;
                width = wheelScript.width;
             }
-            ((MeshFilter)((Component)curMark).GetComponent(typeof(MeshFilter))).mesh = new Mesh();
-            tireMesh = ((MeshFilter)((Component)curMark).GetComponent(typeof(MeshFilter))).mesh;
+            ((MeshFilter)curMark.GetComponent(typeof(MeshFilter))).mesh = new Mesh();
+            tireMesh = ((MeshFilter)curMark.GetComponent(typeof(MeshFilter))).mesh;
             tireVerts = new Array();
             tireuv = new Array();
             tireCol = new Array();
@@ -294,8 +294,8 @@ public class CarWheelScript : MonoBehaviour
             normQuat = curMark.InverseTransformDirection(Quaternion.AngleAxis(90f, wheelHit.normal) * normDir.normalized).normalized;
             // Each new segment adds two vertices 0.02 above the ground so the mark does not
             // z-fight with the surface.
-            tireVerts.Add((Vector3)(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * width * dirDot));
-            tireVerts.Add((Vector3)(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * (0f - width) * dirDot));
+            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * width * dirDot);
+            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * (0f - width) * dirDot);
             tireuv.Add(new Vector2(0f, 0f));
             tireuv.Add(new Vector2(1f, 1f));
             tireCol.Add(new Color(255f, 255f, 255f, slip));
@@ -311,7 +311,7 @@ public class CarWheelScript : MonoBehaviour
                skidding = false;
             // A mark also ends when it moves onto another collider or grows past ten times the
             // length limit.
-            if (curTireObj != ((Component)wheelHit.collider).transform || !(tireVerts.length * 0.5f <= Mathf.Max(ControlScript.tireMarkLength, 30) * 10))
+            if (curTireObj != wheelHit.collider.transform || !(tireVerts.length * 0.5f <= Mathf.Max(ControlScript.tireMarkLength, 30) * 10))
                skidding = false;
             tireVerts = new Array(tireMesh.vertices);
             tireTris = new Array(tireMesh.triangles);
@@ -322,8 +322,8 @@ public class CarWheelScript : MonoBehaviour
             tireTris = tireMesh.triangles;
             tireuv = tireMesh.uv;
             tireCol = tireMesh.colors;
-            tireVerts.Add((Vector3)(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * width * dirDot));
-            tireVerts.Add((Vector3)(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * (0f - width) * dirDot));
+            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * width * dirDot);
+            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * (0f - width) * dirDot);
             // Two triangles join the new vertex pair to the previous pair; this assumes at least
             // four vertices, which holds because a new mark always starts with two.
             tireTris.Add(tireVerts.length - 2);
@@ -429,11 +429,11 @@ public class CarWheelScript : MonoBehaviour
 
       // Between new segments the newest vertex pair is dragged to follow the wheel, so the mark's
       // leading edge stays under the tire.
-      if (skidding && !(skidTimer <= 0f) && tireVerts.length > 2 && wheelCol.isGrounded && (bool)curMark)
+      if (skidding && !(skidTimer <= 0f) && tireVerts.length > 2 && wheelCol.isGrounded && curMark)
       {
-         tireMesh = ((MeshFilter)((Component)curMark).GetComponent(typeof(MeshFilter))).mesh;
-         tireVerts[tireVerts.length - 2] = (Vector3)(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + normDir * 0.02f * fixedDelta + wheelHit.normal * 0.02f) + normQuat * width * dirDot);
-         tireVerts[tireVerts.length - 1] = (Vector3)(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + normDir * 0.02f * fixedDelta + wheelHit.normal * 0.02f) + normQuat * (0f - width) * dirDot);
+         tireMesh = ((MeshFilter)curMark.GetComponent(typeof(MeshFilter))).mesh;
+         tireVerts[tireVerts.length - 2] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + normDir * 0.02f * fixedDelta + wheelHit.normal * 0.02f) + normQuat * width * dirDot;
+         tireVerts[tireVerts.length - 1] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + normDir * 0.02f * fixedDelta + wheelHit.normal * 0.02f) + normQuat * (0f - width) * dirDot;
          tireMesh.vertices = (Vector3[])tireVerts.ToBuiltin(typeof(Vector3));
          tireMesh.RecalculateNormals();
          tireMesh.RecalculateBounds();
@@ -441,9 +441,9 @@ public class CarWheelScript : MonoBehaviour
 
       // When a mark ends it is handed to TireMarkScript through done, and all strip state and the
       // screech are reset for the next mark.
-      if (!skidding && (bool)curMark)
+      if (!skidding && curMark)
       {
-         ((TireMarkScript)((Component)curMark).GetComponent(typeof(TireMarkScript))).done = true;
+         ((TireMarkScript)curMark.GetComponent(typeof(TireMarkScript))).done = true;
          curMark = null;
          curTireObj = null;
          tireMesh = null;
@@ -456,13 +456,13 @@ public class CarWheelScript : MonoBehaviour
          alphaLength = 0;
          fading = false;
          screech.volume = 0f;
-         ((Behaviour)screech).enabled = false;
+         screech.enabled = false;
          screech.pitch = Time.timeScale;
          targetPitch = Time.timeScale;
          screech.Stop();
       }
       // This clears leftover strip data when the mark object is gone but vertices remain.
-      if (!skidding && !(bool)curMark && tireVerts.length > 0)
+      if (!skidding && !curMark && tireVerts.length > 0)
       {
          curTireObj = null;
          tireVerts.Clear();
@@ -474,7 +474,7 @@ public class CarWheelScript : MonoBehaviour
          alphaLength = 0;
          fading = false;
          screech.volume = 0f;
-         ((Behaviour)screech).enabled = false;
+         screech.enabled = false;
          screech.pitch = Time.timeScale;
          targetPitch = Time.timeScale;
          screech.Stop();
@@ -486,8 +486,8 @@ public class CarWheelScript : MonoBehaviour
       delta = ControlScript.delta;
       RaycastHit hitInfo = default;
       Ray ray2 = default;
-      ray2.origin = ((Component)wheelCol).transform.position;
-      ray2.direction = (-((Component)wheelCol).transform.up);
+      ray2.origin = wheelCol.transform.position;
+      ray2.direction = (-wheelCol.transform.up);
       WheelHit wheelHit = default;
       float camber = wheelScript.camber;
       // Camber is applied as rotation about x each frame; suspensionType below may change it for
@@ -496,17 +496,17 @@ public class CarWheelScript : MonoBehaviour
       if (wheelCol.GetGroundHit(out wheelHit))
       {
          // Driving over a collider tagged "Spikes" pops the tire once.
-         if (((Component)((Component)wheelHit.collider).transform).tag == "Spikes" && !popped && (bool)tire)
+         if (wheelHit.collider.transform.tag == "Spikes" && !popped && tire)
             PopTire();
          // The wheel is placed at the hit distance with a raycast against only the touched
          // collider. compression is 0 when the suspension is fully compressed and 1 at full
          // extension.
-         if ((bool)((Collider)wheelHit.collider).Raycast(ray2, out hitInfo, wheelCol.suspensionDistance + wheelCol.radius))
+         if (wheelHit.collider.Raycast(ray2, out hitInfo, wheelCol.suspensionDistance + wheelCol.radius))
          {
             float y = Mathf.Min(0f, 0f - (hitInfo.distance - wheelCol.radius));
             transform.localPosition = transform.localPosition with { y = y };
             compression = Mathf.Clamp01((hitInfo.distance - wheelCol.radius) / wheelCol.suspensionDistance);
-            if ((bool)spring)
+            if (spring)
             {
                float z = (1f - compression) * 0.1f;
                transform.localPosition = transform.localPosition with { z = z };
@@ -517,14 +517,14 @@ public class CarWheelScript : MonoBehaviour
             compression = Mathf.Lerp(compression, 1f, 0.05f * delta);
             transform.localPosition = transform.localPosition with { z = 0f };
          }
-         if ((bool)spark)
+         if (spark)
          {
             // Sparks show only on a popped, skidding wheel that is moving; their lifetime and rate
             // follow the screech volume.
             if (popped && skidding && (Mathf.Abs(carScript.forwardSpeed) > 0f || !(Mathf.Abs(carScript.sideSpeed) <= 0f)))
             {
                sparkPos = wheelHit.point;
-               sparkRot = Quaternion.LookRotation(carScript.otherVelocity.normalized + carScript.norm.TransformDirection(new Vector3(carScript.sideSpeed, 0f, carScript.forwardSpeed)).normalized, ((Component)wheelCol).transform.up);
+               sparkRot = Quaternion.LookRotation(carScript.otherVelocity.normalized + carScript.norm.TransformDirection(new Vector3(carScript.sideSpeed, 0f, carScript.forwardSpeed)).normalized, wheelCol.transform.up);
                spark.startLifetime = screech.volume * Mathf.Min(2f, Mathf.Abs(carScript.forwardSpeed * 0.1f));
                // The emission rate is never below 30 while sparking.
                spark.emissionRate = Mathf.Max(30f, 200f * screech.volume * Mathf.Min(1f, Mathf.Abs(carScript.forwardSpeed * 0.1f)));
@@ -543,18 +543,18 @@ public class CarWheelScript : MonoBehaviour
          // In the air the wheel eases toward full droop at -suspensionDistance.
          float y2 = Mathf.Lerp(transform.localPosition.y, 0f - wheelCol.suspensionDistance, 0.05f * delta);
          transform.localPosition = transform.localPosition with { y = y2 };
-         if ((bool)spark && !spark.isStopped)
+         if (spark && !spark.isStopped)
             spark.Stop();
          compression = Mathf.Lerp(compression, 1f, 0.05f * delta);
       }
-      if ((bool)spring)
+      if (spring)
       {
          float y3 = 0.15f + compression * -0.2f;
          spring.localPosition = spring.localPosition with { y = y3 };
          float y4 = carScript.steer;
          spring.localEulerAngles = spring.localEulerAngles with { y = y4 };
       }
-      if ((bool)swingSpring)
+      if (swingSpring)
       {
          // The swing spring angle runs from 18 when fully compressed to -4 when fully extended.
          float x = compression * -22f + 18f;
@@ -574,7 +574,7 @@ public class CarWheelScript : MonoBehaviour
             wheelScript.camber = (wheelCol.suspensionDistance - transform.localPosition.y) * -30f + 15f;
             break;
       }
-      if ((bool)wheelScript.wideCol && (bool)wheelScript.vertCol)
+      if (wheelScript.wideCol && wheelScript.vertCol)
       {
          float y5 = transform.localPosition.y;
          wheelScript.wideCol.transform.localPosition = wheelScript.wideCol.transform.localPosition with { y = y5 };
@@ -587,12 +587,12 @@ public class CarWheelScript : MonoBehaviour
       }
       // A landing sound plays only after more than 50 units of air time, so small bumps make no
       // sound.
-      if (wheelCol.isGrounded && !wasGrounded && (bool)hitSnd && !(airTime <= 50f))
+      if (wheelCol.isGrounded && !wasGrounded && hitSnd && !(airTime <= 50f))
       {
          if (popped)
             hitSnd.clip = rimSnd;
          else
-            hitSnd.clip = tireSnd[(int)Mathf.Round(UnityEngine.Random.Range(0, tireSnd.Length))];
+            hitSnd.clip = tireSnd[UnityEngine.Random.Range(0, tireSnd.Length)];
          hitSnd.Play();
          hitSnd.volume = Mathf.Clamp01(carScript.velMag * 0.1f) * 0.7f;
          // The volume goes up to 0.7 at velMag 10, and the pitch rises with it.
@@ -608,27 +608,27 @@ public class CarWheelScript : MonoBehaviour
    /// </summary>
    public virtual void PopTire()
    {
-      if (!popped && (bool)tire && (bool)popSound)
+      if (!popped && tire && popSound)
       {
          popped = true;
          wheelCol.radius = poppedRadius;
          // A bare rim has 0.4 grip; FixTire restores the initial values.
          wheelScript.grip = 0.4f;
          wheelScript.sideGrip = 0.4f;
-         if ((bool)wheelScript.wideCol && (bool)wheelScript.vertCol)
+         if (wheelScript.wideCol && wheelScript.vertCol)
          {
-            wheelScript.wideCol.height = ((WheelEnhance)((Component)wheelScript.wideCol).GetComponent(typeof(WheelEnhance))).poppedHeight;
-            wheelScript.vertCol.height = ((WheelEnhance)((Component)wheelScript.vertCol).GetComponent(typeof(WheelEnhance))).poppedHeight;
-            wheelScript.wideCol.radius = ((WheelEnhance)((Component)wheelScript.wideCol).GetComponent(typeof(WheelEnhance))).poppedRadius;
-            wheelScript.vertCol.radius = ((WheelEnhance)((Component)wheelScript.vertCol).GetComponent(typeof(WheelEnhance))).poppedRadius;
+            wheelScript.wideCol.height = ((WheelEnhance)wheelScript.wideCol.GetComponent(typeof(WheelEnhance))).poppedHeight;
+            wheelScript.vertCol.height = ((WheelEnhance)wheelScript.vertCol.GetComponent(typeof(WheelEnhance))).poppedHeight;
+            wheelScript.wideCol.radius = ((WheelEnhance)wheelScript.wideCol.GetComponent(typeof(WheelEnhance))).poppedRadius;
+            wheelScript.vertCol.radius = ((WheelEnhance)wheelScript.vertCol.GetComponent(typeof(WheelEnhance))).poppedRadius;
             float y = poppedRadius * 0.5f;
             wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { y = y };
-            ((WheelEnhance)((Component)wheelScript.wideCol).GetComponent(typeof(WheelEnhance))).Start();
-            ((WheelEnhance)((Component)wheelScript.vertCol).GetComponent(typeof(WheelEnhance))).Start();
-            ((WheelEnhance)((Component)wheelScript.wideCol).GetComponent(typeof(WheelEnhance))).mat.bounciness = 0f;
-            ((WheelEnhance)((Component)wheelScript.vertCol).GetComponent(typeof(WheelEnhance))).mat.bounciness = 0f;
+            ((WheelEnhance)wheelScript.wideCol.GetComponent(typeof(WheelEnhance))).Start();
+            ((WheelEnhance)wheelScript.vertCol.GetComponent(typeof(WheelEnhance))).Start();
+            ((WheelEnhance)wheelScript.wideCol.GetComponent(typeof(WheelEnhance))).mat.bounciness = 0f;
+            ((WheelEnhance)wheelScript.vertCol.GetComponent(typeof(WheelEnhance))).mat.bounciness = 0f;
          }
-         ((Component)tire).gameObject.SetActive(false);
+         tire.gameObject.SetActive(false);
          // skidding is cleared so the current mark ends and the next one uses the rim material.
          skidding = false;
          popSound.Play();
@@ -643,13 +643,13 @@ public class CarWheelScript : MonoBehaviour
    /// </summary>
    public virtual void FixTire()
    {
-      if (popped && (bool)tire)
+      if (popped && tire)
       {
          popped = false;
          wheelCol.radius = wheelScript.initialRadius;
          wheelScript.grip = wheelScript.initialGrip;
          wheelScript.sideGrip = wheelScript.initialSideGrip;
-         if ((bool)wheelScript.wideCol && (bool)wheelScript.vertCol)
+         if (wheelScript.wideCol && wheelScript.vertCol)
          {
             wheelScript.wideCol.radius = wheelScript.width;
             wheelScript.vertCol.radius = wheelScript.width;
@@ -657,12 +657,12 @@ public class CarWheelScript : MonoBehaviour
             wheelScript.vertCol.height = wheelCol.radius;
             float y = wheelCol.radius * 0.5f;
             wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { y = y };
-            ((WheelEnhance)((Component)wheelScript.wideCol).GetComponent(typeof(WheelEnhance))).Start();
-            ((WheelEnhance)((Component)wheelScript.vertCol).GetComponent(typeof(WheelEnhance))).Start();
-            ((WheelEnhance)((Component)wheelScript.wideCol).GetComponent(typeof(WheelEnhance))).mat.bounciness = 0.5f;
-            ((WheelEnhance)((Component)wheelScript.vertCol).GetComponent(typeof(WheelEnhance))).mat.bounciness = 0.5f;
+            ((WheelEnhance)wheelScript.wideCol.GetComponent(typeof(WheelEnhance))).Start();
+            ((WheelEnhance)wheelScript.vertCol.GetComponent(typeof(WheelEnhance))).Start();
+            ((WheelEnhance)wheelScript.wideCol.GetComponent(typeof(WheelEnhance))).mat.bounciness = 0.5f;
+            ((WheelEnhance)wheelScript.vertCol.GetComponent(typeof(WheelEnhance))).mat.bounciness = 0.5f;
          }
-         ((Component)tire).gameObject.SetActive(true);
+         tire.gameObject.SetActive(true);
          skidding = false;
       }
    }
@@ -671,6 +671,6 @@ public class CarWheelScript : MonoBehaviour
    {
       // steerDelta stores the rest yaw offset from the parent, so steering in FixedUpdate is added
       // on top of the wheel's mounted angle.
-      steerDelta = ((Component)this).transform.parent.localEulerAngles.y - ((Component)this).transform.localEulerAngles.y;
+      steerDelta = transform.parent.localEulerAngles.y - transform.localEulerAngles.y;
    }
 }

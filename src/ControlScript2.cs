@@ -117,8 +117,6 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 	public static bool globalEbrake;
 	public bool useMobileInput;
 	public virtual void Start () {
-		// Only used through the int cast when setting the target frame rate.
-		var disableFPSCap = -1;
 		// Copies the inspector bindings into statics so other scripts can read them without a
 		// reference to this component; scripts reading them before this Start runs see null names.
 		accelAxisStatic = ControlScript.accelAxisStatic = accelAxis; 
@@ -160,7 +158,7 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 		if (hud)
 			hudScript = (HUDScript)hud.GetComponent(typeof(HUDScript));
 		// -1 is Unity's default target: the platform's own rate, with no cap on desktop.
-		UnityEngine.Application.targetFrameRate = (int)disableFPSCap;
+		UnityEngine.Application.targetFrameRate = -1;
 		SpawnVehicle();
 	}
 	public virtual void Update () { 

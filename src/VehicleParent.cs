@@ -1559,7 +1559,7 @@ public class VehicleParent : MonoBehaviour
 				tempBoost = 0;
 			}
 			// Each chain link adds 0.01 to boostPower.
-			boostPower = initialBoostPower + (float)boostChain * 0.01f;
+			boostPower = initialBoostPower + boostChain * 0.01f;
 		}
 		// A press starts boost only with fuel, ignition, no crash and a forward gear. It also
 		// needs throttle over brake, speed above 5, an ongoing type-1 boost or being airborne. The
@@ -1674,7 +1674,7 @@ public class VehicleParent : MonoBehaviour
 				// drive ramps by 100·throttle·(0.5 − 0.02·gear) per unit of delta: 48 in first, 38
 				// in sixth. Manual reverse makes it negative. The ramp pauses while a shift is
 				// pending.
-				drive += 100 * accelConstant * (0.5f - (float)gear * 0.02f) * ((!autoShift) ? Mathf.Sign(gear) : 1) * delta;
+				drive += 100 * accelConstant * (0.5f - gear * 0.02f) * ((!autoShift) ? Mathf.Sign(gear) : 1) * delta;
 			}
 		}
 		else if (accelConstant == 0)
@@ -1704,7 +1704,7 @@ public class VehicleParent : MonoBehaviour
 				// (gear·maxGears)/maxGears is integer division and equals gear. Upshift points are
 				// therefore maxSpeed/maxGears·gear: 12, 24, 36… at 72 with 6 gears. An upshift
 				// needs every driven wheel down.
-				if (Mathf.CeilToInt(forwardSpeed) > Mathf.RoundToInt(maxSpeed / (float)maxGears * ((float)((gear * maxGears) / maxGears))) && !shifting && gear < maxGears && Mathf.RoundToInt(forwardSpeed) > 0 && allDrivenGrounded)
+				if (Mathf.CeilToInt(forwardSpeed) > Mathf.RoundToInt(maxSpeed / maxGears * ((gear * maxGears) / maxGears)) && !shifting && gear < maxGears && Mathf.RoundToInt(forwardSpeed) > 0 && allDrivenGrounded)
 				{
 					shifting = true;
 					shiftTimer = shiftDelay;
@@ -1713,7 +1713,7 @@ public class VehicleParent : MonoBehaviour
 			}
 			// Downshift below the lower gear's point (12 when in gear 2 at those numbers), or when
 			// braking with forward speed under twice the brake. From 1 this steps to −1.
-			if (autoShift && ((Mathf.FloorToInt(forwardSpeed) < Mathf.RoundToInt(maxSpeed / (float)maxGears * ((float)((gear - Mathf.Sign(gear)) * maxGears / maxGears))) && Mathf.CeilToInt(forwardSpeed) > 0) || (!(Mathf.FloorToInt(forwardSpeed) >= 2 * Mathf.Abs(brakeInput)) && !(accelInput >= 0))) && !shifting && gear > -1 && (accelInput <= 0 || Mathf.RoundToInt(forwardSpeed) >= 0))
+			if (autoShift && ((Mathf.FloorToInt(forwardSpeed) < Mathf.RoundToInt(maxSpeed / maxGears * ((gear - Mathf.Sign(gear)) * maxGears / maxGears)) && Mathf.CeilToInt(forwardSpeed) > 0) || (!(Mathf.FloorToInt(forwardSpeed) >= 2 * Mathf.Abs(brakeInput)) && !(accelInput >= 0))) && !shifting && gear > -1 && (accelInput <= 0 || Mathf.RoundToInt(forwardSpeed) >= 0))
 			{
 				shifting = true;
 				shiftTimer = shiftDelay;
@@ -1752,7 +1752,7 @@ public class VehicleParent : MonoBehaviour
 					// Coasting pitch with autoShift is max(0, maxSpeed/2 − |v|)/(maxSpeed/3): 1.5
 					// at rest, 0 from half speed. Manual uses speed against the gear's shift
 					// point, capped at 1.5.
-					pitchLerp = ((!autoShift) ? Mathf.Min(1.5f, Mathf.Min(maxSpeed, forwardSpeed) / (maxSpeed / (float)maxGears * (float)((gear * maxGears) / maxGears))) : (Mathf.Max(0, maxSpeed * 0.5f - Mathf.Abs(forwardSpeed)) / (maxSpeed / 3)));
+					pitchLerp = ((!autoShift) ? Mathf.Min(1.5f, Mathf.Min(maxSpeed, forwardSpeed) / (maxSpeed / maxGears * ((gear * maxGears) / maxGears))) : (Mathf.Max(0, maxSpeed * 0.5f - Mathf.Abs(forwardSpeed)) / (maxSpeed / 3)));
 				}
 				if (camFollow != null)
 				{
@@ -1816,7 +1816,7 @@ public class VehicleParent : MonoBehaviour
 			}
 			// Manual gearbox: drive is cut when revs against the gear's shift point exceed 1.7,
 			// except in top gear.
-			if (!(Mathf.Abs((drive + forwardSpeed * 0.5f) / ((maxDrive - (float)gear * 5 + Mathf.Abs(forwardSpeed) * (maxSpeed * 0.001f)) * Mathf.Sign(drive))) * (Mathf.Min(maxSpeed, forwardSpeed) / (maxSpeed / (float)maxGears * (float)((gear * maxGears) / maxGears))) <= 1.7f) && gear < maxGears && !autoShift)
+			if (!(Mathf.Abs((drive + forwardSpeed * 0.5f) / ((maxDrive - gear * 5 + Mathf.Abs(forwardSpeed) * (maxSpeed * 0.001f)) * Mathf.Sign(drive))) * (Mathf.Min(maxSpeed, forwardSpeed) / (maxSpeed / maxGears * ((gear * maxGears) / maxGears))) <= 1.7f) && gear < maxGears && !autoShift)
 			{
 				drive = 0;
 				wheelTorque = 0;
@@ -1882,7 +1882,7 @@ public class VehicleParent : MonoBehaviour
 			airHeight = 0;
 			// On landing, tempScore is banked times the boost chain (at least 1) and partly
 			// converted to fuel.
-			score += tempScore * (float)Mathf.Max(1, boostChain);
+			score += tempScore * Mathf.Max(1, boostChain);
 			if (boostType == 1 && boosting)
 			{
 				tempBoost = Mathf.Min(1, tempBoost + tempScore * 0.0004f * boostFillRate);
@@ -2164,7 +2164,7 @@ public class VehicleParent : MonoBehaviour
 					hitSource.transform.position = col.contacts[0].point;
 					hitSource.volume = Mathf.Clamp(Mathf.Max(5, col.relativeVelocity.sqrMagnitude) / 100, 0.1f, 1) * volumeFactor;
 					hitSource.pitch = (0.8f + UnityEngine.Random.Range(0f, 0.4f)) * Time.timeScale;
-					hitSource.clip = hits[(int)Mathf.Round(UnityEngine.Random.Range(0, hits.Length))];
+					hitSource.clip = hits[UnityEngine.Random.Range(0, hits.Length)];
 					hitSource.Play();
 				}
 				colTime = 20;
@@ -2180,7 +2180,7 @@ public class VehicleParent : MonoBehaviour
 					}
 					else
 					{
-						carWheelScript.hitSnd.clip = carWheelScript.tireSnd[(int)Mathf.Round(UnityEngine.Random.Range(0, carWheelScript.tireSnd.Length))];
+						carWheelScript.hitSnd.clip = carWheelScript.tireSnd[UnityEngine.Random.Range(0, carWheelScript.tireSnd.Length)];
 					}
 					carWheelScript.hitSnd.volume = Mathf.Clamp(Mathf.Max(5, col.relativeVelocity.sqrMagnitude) / 100, 0.1f, 1) * volumeFactor;
 					carWheelScript.hitSnd.pitch = (0.6f + carWheelScript.hitSnd.volume * 0.4f) * Time.timeScale;
