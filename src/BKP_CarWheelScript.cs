@@ -528,11 +528,10 @@ public class BKP_CarWheelScript : MonoBehaviour
             wheelScript.wideCol.transform.localPosition = widePos;
             Vector3 vertPos = wheelScript.vertCol.transform.localPosition;
             // The vertical capsule is offset by half its height along the camber angle.
-            // 0.017453292 converts degrees to radians.
-            vertPos.x = transform.localPosition.x - Mathf.Sin(wheelScript.camber * 0.017453292f) * (wheelScript.vertCol.height * 0.5f);
+            vertPos.x = transform.localPosition.x - Mathf.Sin(wheelScript.camber * Mathf.Deg2Rad) * (wheelScript.vertCol.height * 0.5f);
             wheelScript.vertCol.transform.localPosition = vertPos;
             vertPos = wheelScript.vertCol.transform.localPosition;
-            vertPos.y = transform.localPosition.y + Mathf.Cos(wheelScript.camber * 0.017453292f) * (wheelScript.vertCol.height * 0.5f);
+            vertPos.y = transform.localPosition.y + Mathf.Cos(wheelScript.camber * Mathf.Deg2Rad) * (wheelScript.vertCol.height * 0.5f);
             wheelScript.vertCol.transform.localPosition = vertPos;
         }
         // The landing sound plays only after more than 50 units of airTime, so small bumps stay

@@ -580,9 +580,9 @@ public class CarWheelScript : MonoBehaviour
          wheelScript.wideCol.transform.localPosition = wheelScript.wideCol.transform.localPosition with { y = y5 };
          // The vertical collider's centre is moved half its height along the cambered axis, so it
          // stays on the tilted wheel.
-         float x2 = transform.localPosition.x - Mathf.Sin(wheelScript.camber * ((float)Math.PI / 180f)) * (wheelScript.vertCol.height * 0.5f);
+         float x2 = transform.localPosition.x - Mathf.Sin(wheelScript.camber * Mathf.Deg2Rad) * (wheelScript.vertCol.height * 0.5f);
          wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { x = x2 };
-         float y6 = transform.localPosition.y + Mathf.Cos(wheelScript.camber * ((float)Math.PI / 180f)) * (wheelScript.vertCol.height * 0.5f);
+         float y6 = transform.localPosition.y + Mathf.Cos(wheelScript.camber * Mathf.Deg2Rad) * (wheelScript.vertCol.height * 0.5f);
          wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { y = y6 };
       }
       // A landing sound plays only after more than 50 units of air time, so small bumps make no

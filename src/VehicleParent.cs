@@ -780,7 +780,7 @@ public class VehicleParent : MonoBehaviour
 			// angVel.x is summed once per step with no time factor. A flip counts per
 			// flipDegrees·π/180·100 of the sum: 471.2 at the default 270.
 			flipAmount += angVel.x;
-			flips = Mathf.FloorToInt(Mathf.Abs(flipAmount) / (flipDegrees * 0.017453292f * 100));
+			flips = Mathf.FloorToInt(Mathf.Abs(flipAmount) / (flipDegrees * Mathf.Deg2Rad * 100));
 		}
 		else
 		{
