@@ -302,8 +302,7 @@ public class BKP_CarWheelScript : MonoBehaviour
                 // fading is set.
                 if(fading)
                 {
-                    Color col = new Color();
-                    col = (Color)tireCol[alphaLength];
+                    Color col = (Color)tireCol[alphaLength];
                     tireCol[alphaLength] = new Color(255, 255, 255, Mathf.Min(0, col.a));
                     col = (Color)tireCol[alphaLength + 1];
                     tireCol[alphaLength + 1] = new Color(255, 255, 255, Mathf.Min(0, col.a));
@@ -613,10 +612,5 @@ public class BKP_CarWheelScript : MonoBehaviour
         // steerDelta is the wheel mesh's yaw offset from its parent, used as the zero point when
         // steering is applied.
         steerDelta = this.transform.parent.localEulerAngles.y - this.transform.localEulerAngles.y;
-    }
-    
-    public BKP_CarWheelScript() {
-        targetPitch = 1;
-        dirDot = 1;
     }
 }

@@ -356,8 +356,7 @@ public class CarWheelScript : MonoBehaviour
             // step, so the tail fades in rather than being cut off.
             if (fading)
             {
-               Color color = default(Color);
-               color = (Color)tireCol[alphaLength];
+               Color color = (Color)tireCol[alphaLength];
                tireCol[alphaLength] = new Color(255f, 255f, 255f, Mathf.Min(0f, color.a));
                color = (Color)tireCol[alphaLength + 1];
                tireCol[alphaLength + 1] = new Color(255f, 255f, 255f, Mathf.Min(0f, color.a));
@@ -485,14 +484,13 @@ public class CarWheelScript : MonoBehaviour
    {
       delta = ControlScript.delta;
       RaycastHit hitInfo = default;
-      Ray ray2 = default;
-      ray2.origin = wheelCol.transform.position;
-      ray2.direction = (-wheelCol.transform.up);
+      Ray ray = default;
+      ray.origin = wheelCol.transform.position;
+      ray.direction = (-wheelCol.transform.up);
       WheelHit wheelHit = default;
-      float camber = wheelScript.camber;
       // Camber is applied as rotation about x each frame; suspensionType below may change it for
       // the next frame.
-      transform.localEulerAngles = transform.localEulerAngles with { x = camber };
+      transform.localEulerAngles = transform.localEulerAngles with { x = wheelScript.camber };
       if (wheelCol.GetGroundHit(out wheelHit))
       {
          // Driving over a collider tagged "Spikes" pops the tire once.
@@ -501,15 +499,13 @@ public class CarWheelScript : MonoBehaviour
          // The wheel is placed at the hit distance with a raycast against only the touched
          // collider. compression is 0 when the suspension is fully compressed and 1 at full
          // extension.
-         if (wheelHit.collider.Raycast(ray2, out hitInfo, wheelCol.suspensionDistance + wheelCol.radius))
+         if (wheelHit.collider.Raycast(ray, out hitInfo, wheelCol.suspensionDistance + wheelCol.radius))
          {
-            float y = Mathf.Min(0f, 0f - (hitInfo.distance - wheelCol.radius));
-            transform.localPosition = transform.localPosition with { y = y };
+            transform.localPosition = transform.localPosition with { y = Mathf.Min(0f, 0f - (hitInfo.distance - wheelCol.radius)) };
             compression = Mathf.Clamp01((hitInfo.distance - wheelCol.radius) / wheelCol.suspensionDistance);
             if (spring)
             {
-               float z = (1f - compression) * 0.1f;
-               transform.localPosition = transform.localPosition with { z = z };
+               transform.localPosition = transform.localPosition with { z = (1f - compression) * 0.1f };
             }
          }
          else
@@ -541,33 +537,28 @@ public class CarWheelScript : MonoBehaviour
       else
       {
          // In the air the wheel eases toward full droop at -suspensionDistance.
-         float y2 = Mathf.Lerp(transform.localPosition.y, 0f - wheelCol.suspensionDistance, 0.05f * delta);
-         transform.localPosition = transform.localPosition with { y = y2 };
+         transform.localPosition = transform.localPosition with { y = Mathf.Lerp(transform.localPosition.y, 0f - wheelCol.suspensionDistance, 0.05f * delta) };
          if (spark && !spark.isStopped)
             spark.Stop();
          compression = Mathf.Lerp(compression, 1f, 0.05f * delta);
       }
       if (spring)
       {
-         float y3 = 0.15f + compression * -0.2f;
-         spring.localPosition = spring.localPosition with { y = y3 };
-         float y4 = carScript.steer;
-         spring.localEulerAngles = spring.localEulerAngles with { y = y4 };
+         spring.localPosition = spring.localPosition with { y = 0.15f + compression * -0.2f };
+         spring.localEulerAngles = spring.localEulerAngles with { y = carScript.steer };
       }
       if (swingSpring)
       {
          // The swing spring angle runs from 18 when fully compressed to -4 when fully extended.
-         float x = compression * -22f + 18f;
-         swingSpring.localEulerAngles = swingSpring.localEulerAngles with { x = x };
+         swingSpring.localEulerAngles = swingSpring.localEulerAngles with { x = compression * -22f + 18f };
       }
       switch (suspensionType)
       {
          case 1:
             {
-               float z2 = wheelCol.suspensionDistance - transform.localPosition.y;
                // Type 1 camber is linear in suspension travel; with camberFactor 0 and a travel of
                // 0.5 it gives 0.5*40 - 20 = 0.
-               wheelScript.camber = z2 * (40f + camberFactor) - (20f + camberFactor);
+               wheelScript.camber = (wheelCol.suspensionDistance - transform.localPosition.y) * (40f + camberFactor) - (20f + camberFactor);
                break;
             }
          case 2:
@@ -576,14 +567,11 @@ public class CarWheelScript : MonoBehaviour
       }
       if (wheelScript.wideCol && wheelScript.vertCol)
       {
-         float y5 = transform.localPosition.y;
-         wheelScript.wideCol.transform.localPosition = wheelScript.wideCol.transform.localPosition with { y = y5 };
+         wheelScript.wideCol.transform.localPosition = wheelScript.wideCol.transform.localPosition with { y = transform.localPosition.y };
          // The vertical collider's centre is moved half its height along the cambered axis, so it
          // stays on the tilted wheel.
-         float x2 = transform.localPosition.x - Mathf.Sin(wheelScript.camber * Mathf.Deg2Rad) * (wheelScript.vertCol.height * 0.5f);
-         wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { x = x2 };
-         float y6 = transform.localPosition.y + Mathf.Cos(wheelScript.camber * Mathf.Deg2Rad) * (wheelScript.vertCol.height * 0.5f);
-         wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { y = y6 };
+         wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { x = transform.localPosition.x - Mathf.Sin(wheelScript.camber * Mathf.Deg2Rad) * (wheelScript.vertCol.height * 0.5f) };
+         wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { y = transform.localPosition.y + Mathf.Cos(wheelScript.camber * Mathf.Deg2Rad) * (wheelScript.vertCol.height * 0.5f) };
       }
       // A landing sound plays only after more than 50 units of air time, so small bumps make no
       // sound.
@@ -621,8 +609,7 @@ public class CarWheelScript : MonoBehaviour
             wheelScript.vertCol.height = ((WheelEnhance)wheelScript.vertCol.GetComponent(typeof(WheelEnhance))).poppedHeight;
             wheelScript.wideCol.radius = ((WheelEnhance)wheelScript.wideCol.GetComponent(typeof(WheelEnhance))).poppedRadius;
             wheelScript.vertCol.radius = ((WheelEnhance)wheelScript.vertCol.GetComponent(typeof(WheelEnhance))).poppedRadius;
-            float y = poppedRadius * 0.5f;
-            wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { y = y };
+            wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { y = poppedRadius * 0.5f };
             ((WheelEnhance)wheelScript.wideCol.GetComponent(typeof(WheelEnhance))).Start();
             ((WheelEnhance)wheelScript.vertCol.GetComponent(typeof(WheelEnhance))).Start();
             ((WheelEnhance)wheelScript.wideCol.GetComponent(typeof(WheelEnhance))).mat.bounciness = 0f;
@@ -655,8 +642,7 @@ public class CarWheelScript : MonoBehaviour
             wheelScript.vertCol.radius = wheelScript.width;
             wheelScript.wideCol.height = wheelCol.radius * 2f;
             wheelScript.vertCol.height = wheelCol.radius;
-            float y = wheelCol.radius * 0.5f;
-            wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { y = y };
+            wheelScript.vertCol.transform.localPosition = wheelScript.vertCol.transform.localPosition with { y = wheelCol.radius * 0.5f };
             ((WheelEnhance)wheelScript.wideCol.GetComponent(typeof(WheelEnhance))).Start();
             ((WheelEnhance)wheelScript.vertCol.GetComponent(typeof(WheelEnhance))).Start();
             ((WheelEnhance)wheelScript.wideCol.GetComponent(typeof(WheelEnhance))).mat.bounciness = 0.5f;

@@ -27,7 +27,6 @@ public class TireMarkScript : MonoBehaviour {
 		
 		if(timer <= 0){
 			alph = 0;
-			col = new Color[(((MeshFilter)GetComponent(typeof(MeshFilter))).mesh.colors).Length];
 			col = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh.colors;
 			for(int i=0;i<col.Length;i=i+1){
 				// Each frame takes off at least 0.002 alpha, even when delta is very small.

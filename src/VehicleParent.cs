@@ -1516,9 +1516,8 @@ public class VehicleParent : MonoBehaviour
 		Debug.DrawRay(base.transform.position, targetLean, Color.green);
 		if (crabby != null)
 		{
-			float y = steer;
 			Vector3 localEulerAngles = crabby.localEulerAngles;
-			localEulerAngles.y = y;
+			localEulerAngles.y = steer;
 			crabby.localEulerAngles = localEulerAngles;
 		}
 		if (!crabSteer)
@@ -2094,10 +2093,9 @@ public class VehicleParent : MonoBehaviour
 		}
 		if (steeringWheel != null)
 		{
-			float z = steer;
-			Vector3 localEulerAngles2 = steeringWheel.localEulerAngles;
-			localEulerAngles2.z = z;
-			steeringWheel.localEulerAngles = localEulerAngles2;
+			Vector3 localEulerAngles = steeringWheel.localEulerAngles;
+			localEulerAngles.z = steer;
+			steeringWheel.localEulerAngles = localEulerAngles;
 		}
 		// On the ground the click interval is 400/velMag in 20..200, so velMag 10 gives 40. In the
 		// air it grows 0.01 per unit of delta. It is then scaled by clickFactor and clamped again
@@ -2111,7 +2109,7 @@ public class VehicleParent : MonoBehaviour
 				clickTime = Mathf.Clamp(clickTimeSet, 20, 200);
 				// The int overload of Random.Range excludes its upper bound. clickSnds must not be
 				// empty while coasting.
-				clickSource.PlayOneShot(clickSnds[Mathf.FloorToInt(UnityEngine.Random.Range(0, clickSnds.Length))]);
+				clickSource.PlayOneShot(clickSnds[UnityEngine.Random.Range(0, clickSnds.Length)]);
 				clickSource.pitch = Mathf.Clamp(velMag * 0.02f, 0.9f, 1.5f) * Time.timeScale;
 			}
 		}

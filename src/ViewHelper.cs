@@ -8,9 +8,7 @@ public class ViewHelper : MonoBehaviour
 	/// </summary>
 	public static Vector2 NormalViewPos (Vector2 pos)
 	{
-		Vector2 newPos;
-		newPos = new Vector2(pos.x * Screen.width, pos.y * Screen.height);
-		return newPos;
+		return new Vector2(pos.x * Screen.width, pos.y * Screen.height);
 	}
 	
 	public virtual void Main ()
