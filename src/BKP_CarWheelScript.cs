@@ -81,7 +81,7 @@ public class BKP_CarWheelScript : MonoBehaviour
         else 
             doesSkid = false;
         // Vehicles with fewer than three wheels get no camber from suspension travel.
-        if(UnityScript.Lang.Extensions.get_length((System.Array)(carScript.wheels)) < 3)
+        if(carScript.wheels.Length < 3)
             suspensionType = 0;
     }
     
@@ -166,7 +166,7 @@ public class BKP_CarWheelScript : MonoBehaviour
         }
         // Hard braking leaves marks only on vehicles with three or more wheels and only above 0.5
         // speed. The skid from braking is capped at 10.
-        if(wheelCol.brakeTorque > 70 * carScript.brake && UnityScript.Lang.Extensions.get_length((System.Array)(carScript.wheels)) >= 3)
+        if(wheelCol.brakeTorque > 70 * carScript.brake && carScript.wheels.Length >= 3)
             if(!(car.rigidbody.velocity.magnitude <= 0.5f))
                 forwardSkid = Mathf.Min(wheelCol.brakeTorque * 0.1f, 10);
         if(carScript.slip > 0 && wheelScript.driven)

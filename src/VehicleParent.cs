@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
 /// <summary>
@@ -982,7 +981,7 @@ public class VehicleParent : MonoBehaviour
 				// grounded wheel's value, or 1 before any. Terrain and plain colliders double
 				// dynamic friction, so 0.5 is neutral. Resting on another vehicle's wheel uses
 				// that wheel's mean grip.
-				if (RuntimeServices.EqualityOperator(hit.collider.GetType(), typeof(TerrainCollider)))
+				if (hit.collider.GetType() == typeof(TerrainCollider))
 				{
 					if (((Terrain)hit.collider.GetComponent(typeof(Terrain))).terrainData.physicMaterial != null)
 					{
@@ -993,7 +992,7 @@ public class VehicleParent : MonoBehaviour
 						surfaceFriction = 1;
 					}
 				}
-				else if (RuntimeServices.EqualityOperator(hit.collider.GetType(), typeof(WheelCollider)))
+				else if (hit.collider.GetType() == typeof(WheelCollider))
 				{
 					surfaceFriction = ((((CarWheelColScript)hit.collider.GetComponent(typeof(CarWheelColScript))).grip + ((CarWheelColScript)hit.collider.GetComponent(typeof(CarWheelColScript))).sideGrip) * 0.5f);
 				}
@@ -2131,7 +2130,7 @@ public class VehicleParent : MonoBehaviour
 		{
 			foreach (ContactPoint contactPoint in col.contacts)
 			{
-				if (RuntimeServices.EqualityOperator(contactPoint.thisCollider.GetType(), typeof(WheelCollider)))
+				if (contactPoint.thisCollider.GetType() == typeof(WheelCollider))
 				{
 					hitByWheel = true;
 				}
@@ -2224,7 +2223,7 @@ public class VehicleParent : MonoBehaviour
 			{
 				rollCrash = true;
 			}
-			if (!RuntimeServices.EqualityOperator(stayCol.contacts[0].thisCollider.GetType(), typeof(WheelCollider)) && (WheelEnhance)stayCol.contacts[0].thisCollider.GetComponent(typeof(WheelEnhance)) == null && sparks != null && hitSource != null)
+			if (stayCol.contacts[0].thisCollider.GetType() != typeof(WheelCollider) && (WheelEnhance)stayCol.contacts[0].thisCollider.GetComponent(typeof(WheelEnhance)) == null && sparks != null && hitSource != null)
 			{
 				sparks.transform.parent.position = stayCol.contacts[0].point;
 			}

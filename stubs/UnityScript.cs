@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityScript runtime: UnityScript.Lang.Array, a growable list of objects,
-// and Boo.Lang.Runtime.RuntimeServices. Neither is served by a package registry.
+// Stand-in for Unity's UnityScript runtime: UnityScript.Lang.Array, a growable list of objects. It
+// is not served by a package registry.
 using System;
 using System.Collections.Generic;
 
@@ -37,19 +37,6 @@ namespace UnityScript.Lang {
 			for (int i = 0; i < items.Count; i++)
 				result.SetValue(items[i], i);
 			return result;
-		}
-	}
-
-	public static class Extensions {
-		public static int get_length (System.Array a) { return a.Length; }
-	}
-}
-
-namespace Boo.Lang.Runtime {
-
-	public static class RuntimeServices {
-		public static bool EqualityOperator (object lhs, object rhs) {
-			return lhs == rhs || (lhs != null && lhs.Equals(rhs));
 		}
 	}
 }
