@@ -168,7 +168,7 @@ public class CarWheelScript : MonoBehaviour
       {
          // The factor (5 - 4*dt) is 1 when fixedDelta is 1 and grows when fixedDelta is smaller,
          // so the step is not strictly proportional to fixedDelta.
-         wheelLerp = (0f - wheelCol.rpm) / 20.75f * (fixedDelta * (5f - fixedDelta * 4f));
+         wheelLerp = -wheelCol.rpm / 20.75f * (fixedDelta * (5f - fixedDelta * 4f));
          wheelLerpAmount = 0.5f;
          forwardSkid = 0f;
       }
@@ -270,7 +270,7 @@ public class CarWheelScript : MonoBehaviour
             // A mark is parented to the surface it is drawn on, so it moves with that surface;
             // when the contact changes to another surface the current mark ends.
             curTireObj = wheelHit.collider.transform;
-            curMark = (Transform)UnityEngine.Object.Instantiate(ControlScript.tireMark, wheelCol.transform.position + wheelCol.transform.up * (0f - wheelCol.radius), Quaternion.identity);
+            curMark = (Transform)UnityEngine.Object.Instantiate(ControlScript.tireMark, wheelCol.transform.position + wheelCol.transform.up * -wheelCol.radius, Quaternion.identity);
             curMark.parent = curTireObj;
             if (popped)
             {
@@ -295,7 +295,7 @@ public class CarWheelScript : MonoBehaviour
             // Each new segment adds two vertices 0.02 above the ground so the mark does not
             // z-fight with the surface.
             tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * width * dirDot);
-            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * (0f - width) * dirDot);
+            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * -width * dirDot);
             tireuv.Add(new Vector2(0f, 0f));
             tireuv.Add(new Vector2(1f, 1f));
             tireCol.Add(new Color(255f, 255f, 255f, slip));
@@ -323,7 +323,7 @@ public class CarWheelScript : MonoBehaviour
             tireuv = tireMesh.uv;
             tireCol = tireMesh.colors;
             tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * width * dirDot);
-            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * (0f - width) * dirDot);
+            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * -width * dirDot);
             // Two triangles join the new vertex pair to the previous pair; this assumes at least
             // four vertices, which holds because a new mark always starts with two.
             tireTris.Add(tireVerts.length - 2);
@@ -432,7 +432,7 @@ public class CarWheelScript : MonoBehaviour
       {
          tireMesh = ((MeshFilter)curMark.GetComponent(typeof(MeshFilter))).mesh;
          tireVerts[tireVerts.length - 2] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + normDir * 0.02f * fixedDelta + wheelHit.normal * 0.02f) + normQuat * width * dirDot;
-         tireVerts[tireVerts.length - 1] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + normDir * 0.02f * fixedDelta + wheelHit.normal * 0.02f) + normQuat * (0f - width) * dirDot;
+         tireVerts[tireVerts.length - 1] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + normDir * 0.02f * fixedDelta + wheelHit.normal * 0.02f) + normQuat * -width * dirDot;
          tireMesh.vertices = (Vector3[])tireVerts.ToBuiltin(typeof(Vector3));
          tireMesh.RecalculateNormals();
          tireMesh.RecalculateBounds();
@@ -501,7 +501,7 @@ public class CarWheelScript : MonoBehaviour
          // extension.
          if (wheelHit.collider.Raycast(ray, out hitInfo, wheelCol.suspensionDistance + wheelCol.radius))
          {
-            transform.localPosition = transform.localPosition with { y = Mathf.Min(0f, 0f - (hitInfo.distance - wheelCol.radius)) };
+            transform.localPosition = transform.localPosition with { y = Mathf.Min(0f, -(hitInfo.distance - wheelCol.radius)) };
             compression = Mathf.Clamp01((hitInfo.distance - wheelCol.radius) / wheelCol.suspensionDistance);
             if (spring)
             {
@@ -537,7 +537,7 @@ public class CarWheelScript : MonoBehaviour
       else
       {
          // In the air the wheel eases toward full droop at -suspensionDistance.
-         transform.localPosition = transform.localPosition with { y = Mathf.Lerp(transform.localPosition.y, 0f - wheelCol.suspensionDistance, 0.05f * delta) };
+         transform.localPosition = transform.localPosition with { y = Mathf.Lerp(transform.localPosition.y, -wheelCol.suspensionDistance, 0.05f * delta) };
          if (spark && !spark.isStopped)
             spark.Stop();
          compression = Mathf.Lerp(compression, 1f, 0.05f * delta);

@@ -740,7 +740,7 @@ public class VehicleParent : MonoBehaviour
 		}
 		else if (vertFlipAxis == 0 && upDot > 0.8f && Mathf.Abs(rightDot) < 0.5f && Math.Sign(vertFlipAxis) != Math.Sign(angVel.x) && !crashing && stopFlip)
 		{
-			flip.x = (0f - Mathf.Sign(angVel.x)) * Mathf.Pow(Mathf.Abs(angVel.x), 1.5f) * 5 * upDot;
+			flip.x = -Mathf.Sign(angVel.x) * Mathf.Pow(Mathf.Abs(angVel.x), 1.5f) * 5 * upDot;
 		}
 		else
 		{
@@ -754,7 +754,7 @@ public class VehicleParent : MonoBehaviour
 		}
 		else if (Vector3.Dot(base.transform.forward, new Vector3(base.rigidbody.velocity.x, 0, base.rigidbody.velocity.z).normalized) > 0.9f && !(Mathf.Abs(upDot) <= 0.5f) && !(new Vector3(base.rigidbody.velocity.x, 0, base.rigidbody.velocity.z).sqrMagnitude <= 25) && Math.Sign(horFlipAxis) != Math.Sign(angVel.y) && !crashing && stopFlip)
 		{
-			flip.y = (0f - Mathf.Sign(angVel.y)) * Mathf.Pow(Mathf.Abs(angVel.y), 1.5f) * 10 * Vector3.Dot(new Vector3(base.transform.forward.x, 0, base.transform.forward.z).normalized, new Vector3(base.rigidbody.velocity.x, 0, base.rigidbody.velocity.z).normalized);
+			flip.y = -Mathf.Sign(angVel.y) * Mathf.Pow(Mathf.Abs(angVel.y), 1.5f) * 10 * Vector3.Dot(new Vector3(base.transform.forward.x, 0, base.transform.forward.z).normalized, new Vector3(base.rigidbody.velocity.x, 0, base.rigidbody.velocity.z).normalized);
 		}
 		else
 		{
@@ -768,7 +768,7 @@ public class VehicleParent : MonoBehaviour
 		}
 		else if (!(upDot <= 0.8f) && !(Mathf.Abs(forwardDot) >= 0.7f) && !(Mathf.Abs(rightDot) >= 0.5f) && Math.Sign(rollFlipAxis) != Math.Sign(angVel.z) && !crashing && stopFlip)
 		{
-			flip.z = (0f - Mathf.Sign(angVel.z)) * Mathf.Pow(Mathf.Abs(angVel.z), 1.5f) * 10 * upDot;
+			flip.z = -Mathf.Sign(angVel.z) * Mathf.Pow(Mathf.Abs(angVel.z), 1.5f) * 10 * upDot;
 		}
 		else
 		{
@@ -793,7 +793,7 @@ public class VehicleParent : MonoBehaviour
 			flip = Vector3.zero;
 			if (wheels.Length < 3)
 			{
-				base.rigidbody.AddForce(normalAverage * (0f - Mathf.Max(10, Mathf.Abs(forwardSpeed))) * 0.5f * fixedDelta, ForceMode.Acceleration);
+				base.rigidbody.AddForce(normalAverage * -Mathf.Max(10, Mathf.Abs(forwardSpeed)) * 0.5f * fixedDelta, ForceMode.Acceleration);
 				if (wheels.Length == 2)
 				{
 					base.rigidbody.AddRelativeTorque(new Vector3(Mathf.Min(0.1f, Mathf.Abs((base.transform.InverseTransformDirection(targetLean) - Vector3.up).z * (Math.Sign(Mathf.Abs(verticalInput - angVel.x) * Mathf.Max(0.1f, Mathf.Abs(verticalInput))) * Mathf.Min(1, Mathf.Abs(Mathf.Abs(verticalInput - angVel.x) * Mathf.Max(0.1f, Mathf.Abs(verticalInput))))))) * Math.Sign((base.transform.InverseTransformDirection(targetLean) - Vector3.up).z * (Math.Sign(Mathf.Abs(verticalInput - angVel.x) * Mathf.Max(0.1f, Mathf.Abs(verticalInput))) * Mathf.Min(1, Mathf.Abs(Mathf.Abs(verticalInput - angVel.x) * Mathf.Max(0.1f, Mathf.Abs(verticalInput)))))), 0, 0.5f * Mathf.Min(Mathf.Max(1, velMag * 0.05f), Mathf.Abs((Vector3.up - base.transform.InverseTransformDirection(targetLean) * 10).x - angVel.z)) * Math.Sign((Vector3.up - base.transform.InverseTransformDirection(targetLean) * 10).x - angVel.z)) * 2 * fixedDelta, ForceMode.VelocityChange);
@@ -802,7 +802,7 @@ public class VehicleParent : MonoBehaviour
 				{
 					if (steerInput == 0 || !(Mathf.Abs(angVel.y) <= 5))
 					{
-						turnVar = (0f - angVel.y) * 0.05f * steerSpeed;
+						turnVar = -angVel.y * 0.05f * steerSpeed;
 					}
 					else
 					{
@@ -832,7 +832,7 @@ public class VehicleParent : MonoBehaviour
 				}
 				if (allGrounded && !(Mathf.Abs(sideSpeed) >= 1) && wheels.Length == 2)
 				{
-					base.rigidbody.AddTorque(normalAverage * Mathf.Min(0.5f, Mathf.Abs(steerInput * Mathf.Min(0.7f, Mathf.Abs(forwardSpeed * 0.005f / 0.2f)) + Mathf.Min(10, Mathf.Abs(sideSpeed)) * 0.1f * (0f - Mathf.Sign(sideSpeed)))) * Mathf.Sign(steerInput) * Mathf.Sign(forwardSpeed) * 10 * fixedDelta, ForceMode.Acceleration);
+					base.rigidbody.AddTorque(normalAverage * Mathf.Min(0.5f, Mathf.Abs(steerInput * Mathf.Min(0.7f, Mathf.Abs(forwardSpeed * 0.005f / 0.2f)) + Mathf.Min(10, Mathf.Abs(sideSpeed)) * 0.1f * -Mathf.Sign(sideSpeed))) * Mathf.Sign(steerInput) * Mathf.Sign(forwardSpeed) * 10 * fixedDelta, ForceMode.Acceleration);
 				}
 			}
 		}
@@ -856,7 +856,7 @@ public class VehicleParent : MonoBehaviour
 		// is not normalized, so under gravity 9.81 the 0.9 limit is met at about 5° of roll.
 		if (wheels.Length > 2 && !(Mathf.Abs(Vector3.Dot(base.transform.right, -Physics.gravity)) <= 0.9f) && base.rigidbody.velocity.sqrMagnitude < 20 && colliding)
 		{
-			base.rigidbody.AddRelativeTorque(new Vector3(0, 0, Mathf.Max(Vector3.Dot(base.transform.right, -Physics.gravity), Vector3.Dot(-base.transform.right, -Physics.gravity)) * (0f - Mathf.Sign(Vector3.Dot(base.transform.right, -Physics.gravity))) * 0.5f) * flipOverFactor * fixedDelta, ForceMode.Acceleration);
+			base.rigidbody.AddRelativeTorque(new Vector3(0, 0, Mathf.Max(Vector3.Dot(base.transform.right, -Physics.gravity), Vector3.Dot(-base.transform.right, -Physics.gravity)) * -Mathf.Sign(Vector3.Dot(base.transform.right, -Physics.gravity)) * 0.5f) * flipOverFactor * fixedDelta, ForceMode.Acceleration);
 		}
 		// stopBrake latches. The e-brake sets it when nearly still relative to the ground with no
 		// throttle, and it holds while those stay true, even after the e-brake is released. It
@@ -1170,7 +1170,7 @@ public class VehicleParent : MonoBehaviour
 				// kept in 0.005..1, times fixedDelta². A side slip of 2 gives 0.05, so
 				// 50·fixedDelta². Holding the e-brake halves the measured slip and so doubles the
 				// ratio.
-				sideFrictionFactor = ((!carWheelColScript.steered) ? ((wheels.Length <= 1) ? 2000 : 1000) : 1000) * Mathf.Min(1, Mathf.Max(0.005f, 0.1f / (((!carWheelColScript.steered) ? Mathf.Abs(sideSpeed) : Mathf.Abs((base.transform.InverseTransformDirection(base.rigidbody.velocity.normalized + new Vector3(0, (0f - Mathf.Abs(steer)) * ((!(wheels.Length > 2 && !(Mathf.Abs(sideSpeed) >= 3))) ? 0 : 1), 0).normalized) * velMag).x)) * ((!ebrakeButton) ? 1 : 0.5f))) * Mathf.Pow(fixedDelta, 2));
+				sideFrictionFactor = ((!carWheelColScript.steered) ? ((wheels.Length <= 1) ? 2000 : 1000) : 1000) * Mathf.Min(1, Mathf.Max(0.005f, 0.1f / (((!carWheelColScript.steered) ? Mathf.Abs(sideSpeed) : Mathf.Abs((base.transform.InverseTransformDirection(base.rigidbody.velocity.normalized + new Vector3(0, -Mathf.Abs(steer) * ((!(wheels.Length > 2 && !(Mathf.Abs(sideSpeed) >= 3))) ? 0 : 1), 0).normalized) * velMag).x)) * ((!ebrakeButton) ? 1 : 0.5f))) * Mathf.Pow(fixedDelta, 2));
 			}
 			WheelFrictionCurve sidewaysCurve = wheelCollider.sidewaysFriction;
 			sidewaysCurve.extremumValue = sideScale * (surfaceFriction * sideFrictionFactor);
@@ -1235,7 +1235,7 @@ public class VehicleParent : MonoBehaviour
 		// brake·10·steerSpeed. driftTorque eases toward it at clamp01(steerSpeed)·fixedDelta.
 		if (!(Mathf.Abs(sideSpeed) <= 1) && !(Mathf.Abs(forwardSpeed) <= 5) && (((!autoShift) ? (Math.Sign(accelConstant) * Math.Sign(gear)) : Math.Sign(accelConstant)) == Math.Sign(forwardSpeed) || !(Mathf.Abs(sideSpeed) <= 5)) && steerGrounded && !crabSteer)
 		{
-			driftTorque = Mathf.Lerp(driftTorque, (steerInput * (((forwardSpeed >= 0) ? Mathf.Sign(forwardSpeed) : ((!autoShift) ? (Mathf.Sign(accelConstant) * (0f - Mathf.Sign(gear))) : Mathf.Sign(accelConstant))) * ((!autoShift) ? Mathf.Sign(forwardSpeed) : 1)) * ((Math.Sign(angVel.y) != Math.Sign(steerInput) * Mathf.Sign(forwardSpeed)) ? Mathf.Max(8, Mathf.Abs(angVel.y) * 10) : 3) + Math.Sign(steerInput) * (ControlScript.globalBrake * Mathf.Sign(forwardSpeed) * steerSpeed) * 10) * Mathf.Max(1, steerSpeed), Mathf.Clamp01(steerSpeed) * fixedDelta);
+			driftTorque = Mathf.Lerp(driftTorque, (steerInput * (((forwardSpeed >= 0) ? Mathf.Sign(forwardSpeed) : ((!autoShift) ? (Mathf.Sign(accelConstant) * -Mathf.Sign(gear)) : Mathf.Sign(accelConstant))) * ((!autoShift) ? Mathf.Sign(forwardSpeed) : 1)) * ((Math.Sign(angVel.y) != Math.Sign(steerInput) * Mathf.Sign(forwardSpeed)) ? Mathf.Max(8, Mathf.Abs(angVel.y) * 10) : 3) + Math.Sign(steerInput) * (ControlScript.globalBrake * Mathf.Sign(forwardSpeed) * steerSpeed) * 10) * Mathf.Max(1, steerSpeed), Mathf.Clamp01(steerSpeed) * fixedDelta);
 			base.rigidbody.AddRelativeTorque(new Vector3(0, driftTorque, 0) * fixedDelta, ForceMode.Acceleration);
 		}
 		else
@@ -1254,7 +1254,7 @@ public class VehicleParent : MonoBehaviour
 			// whatever the tilt.
 			if (!(base.rigidbody.velocity.sqrMagnitude <= 50) && balanceGrounded && avoidRollOver)
 			{
-				base.rigidbody.AddRelativeTorque(new Vector3(0, 0, (0f - Vector3.Dot(base.transform.right, normalAverage)) * 2).normalized * 40 * fixedDelta, ForceMode.Acceleration);
+				base.rigidbody.AddRelativeTorque(new Vector3(0, 0, -Vector3.Dot(base.transform.right, normalAverage) * 2).normalized * 40 * fixedDelta, ForceMode.Acceleration);
 			}
 		}
 		if (!(Mathf.Abs(sideSpeed) > 1) && wheels.Length > 2 && !(base.rigidbody.velocity.sqrMagnitude <= 2) && steerGrounded && !crabSteer)
@@ -1274,7 +1274,7 @@ public class VehicleParent : MonoBehaviour
 		}
 		if (!(forwardSpeed >= 1) && steerGrounded && !ebrakeButton && !crabSteer)
 		{
-			base.rigidbody.AddRelativeTorque(new Vector3(0, steerInput * angVel.y * (0f - Math.Sign(steerInput)) * (Mathf.Min(20, Mathf.Abs(forwardSpeed)) * 0.25f) * Mathf.Max(0, accelConstant * ((!autoShift) ? 1 : (-1))), 0) * steerSpeed * fixedDelta, ForceMode.Acceleration);
+			base.rigidbody.AddRelativeTorque(new Vector3(0, steerInput * angVel.y * -Math.Sign(steerInput) * (Mathf.Min(20, Mathf.Abs(forwardSpeed)) * 0.25f) * Mathf.Max(0, accelConstant * ((!autoShift) ? 1 : (-1))), 0) * steerSpeed * fixedDelta, ForceMode.Acceleration);
 		}
 		// A bike on one wheel under speed 5 pivots about the ground normal.
 		if (wheels.Length == 2 && onlyOneGrounded && !(Mathf.Abs(forwardSpeed) >= 5))
@@ -1285,7 +1285,7 @@ public class VehicleParent : MonoBehaviour
 			}
 			else
 			{
-				base.rigidbody.AddTorque(normalAverage * (0f - norm.InverseTransformDirection(base.rigidbody.angularVelocity).y) * 10, ForceMode.Acceleration);
+				base.rigidbody.AddTorque(normalAverage * -norm.InverseTransformDirection(base.rigidbody.angularVelocity).y * 10, ForceMode.Acceleration);
 			}
 		}
 		if (steerGrounded && wheels.Length > 2 && !(Mathf.Abs(sideSpeed) >= 1) && !(forwardSpeed <= 10) && !crabSteer)
@@ -1299,7 +1299,7 @@ public class VehicleParent : MonoBehaviour
 		// than 5·gravity.y (−49.05 at 9.81).
 		if (!(base.rigidbody.velocity.y <= Physics.gravity.y * 5) && !oneGrounded && !colliding)
 		{
-			base.rigidbody.AddForce(new Vector3(0, 0 - gravityFactor, 0), ForceMode.Acceleration);
+			base.rigidbody.AddForce(new Vector3(0, -gravityFactor, 0), ForceMode.Acceleration);
 		}
 		// ai doubles as the crash input lock: it is forced true while crashing, so player input is
 		// not read, and false otherwise. With canSink, ToggleIgnition changes wantsToBeOn and
@@ -1380,7 +1380,7 @@ public class VehicleParent : MonoBehaviour
 		velMag = base.rigidbody.velocity.magnitude;
 		angVelMag = base.rigidbody.angularVelocity.magnitude;
 		accelConstant = ((!autoShift) ? gasInput : accelInput);
-		brakeConstant = ((!autoShift) ? (0f - brakeInput) : accelInput);
+		brakeConstant = ((!autoShift) ? -brakeInput : accelInput);
 		maxSpeed = tempMaxSpeed + ((!boosting) ? 0 : (tempMaxSpeed * boostPower * 0.1f * ((boostType != 2) ? 1 : 2)));
 		delta = ControlScript.delta;
 		// Speeds are relative to the ground's velocity, so a car parked on a moving platform reads
@@ -1503,7 +1503,7 @@ public class VehicleParent : MonoBehaviour
 		{
 			if (normalDot > 0.8f || !(velMag >= 5))
 			{
-				targetLean = Vector3.Lerp(targetLean, (norm.up * (Mathf.Min(10, Mathf.Abs(forwardSpeed)) * 0.1f * Mathf.Sign(forwardSpeed)) + Vector3.up * (1 - Mathf.Min(10, Mathf.Abs(forwardSpeed)) * 0.1f * Mathf.Sign(forwardSpeed)) + norm.up * ((Vector3.Dot(Vector3.up, norm.up) + 1) * 0.5f) + norm.TransformDirection(Vector3.forward * (0f - drive) * ((ControlScript.globalBrake > 0) ? 0 : 0.001f) + Vector3.forward * ControlScript.globalBrake * (Mathf.Min(10, Mathf.Abs(forwardSpeed)) * 0.05f * Mathf.Sign(forwardSpeed)) + (Vector3.right * steerInput * Mathf.Min(0.8f, Mathf.Abs(forwardSpeed * 0.005f / 0.2f)) * Mathf.Sign(forwardSpeed) + Vector3.right * (Mathf.Min(10, Mathf.Abs(sideSpeed)) * 0.1f * (0f - Mathf.Sign(sideSpeed)))))).normalized, 0.01f * delta);
+				targetLean = Vector3.Lerp(targetLean, (norm.up * (Mathf.Min(10, Mathf.Abs(forwardSpeed)) * 0.1f * Mathf.Sign(forwardSpeed)) + Vector3.up * (1 - Mathf.Min(10, Mathf.Abs(forwardSpeed)) * 0.1f * Mathf.Sign(forwardSpeed)) + norm.up * ((Vector3.Dot(Vector3.up, norm.up) + 1) * 0.5f) + norm.TransformDirection(Vector3.forward * -drive * ((ControlScript.globalBrake > 0) ? 0 : 0.001f) + Vector3.forward * ControlScript.globalBrake * (Mathf.Min(10, Mathf.Abs(forwardSpeed)) * 0.05f * Mathf.Sign(forwardSpeed)) + (Vector3.right * steerInput * Mathf.Min(0.8f, Mathf.Abs(forwardSpeed * 0.005f / 0.2f)) * Mathf.Sign(forwardSpeed) + Vector3.right * (Mathf.Min(10, Mathf.Abs(sideSpeed)) * 0.1f * -Mathf.Sign(sideSpeed))))).normalized, 0.01f * delta);
 			}
 			else
 			{
@@ -1662,7 +1662,7 @@ public class VehicleParent : MonoBehaviour
 		}
 		else
 		{
-			tempSteer = Mathf.Min(maxSteer / Mathf.Max(Mathf.Abs(forwardSpeed) * (Mathf.Min(1, Mathf.Abs(forwardSpeed) * 0.05f) - Mathf.Abs(steerInput * Mathf.Min(0.7f, Mathf.Abs(forwardSpeed * 0.005f / 0.2f)) + Mathf.Min(10, Mathf.Abs(sideSpeed)) * 0.1f * (0f - Mathf.Sign(sideSpeed)))), 1), maxSteer);
+			tempSteer = Mathf.Min(maxSteer / Mathf.Max(Mathf.Abs(forwardSpeed) * (Mathf.Min(1, Mathf.Abs(forwardSpeed) * 0.05f) - Mathf.Abs(steerInput * Mathf.Min(0.7f, Mathf.Abs(forwardSpeed * 0.005f / 0.2f)) + Mathf.Min(10, Mathf.Abs(sideSpeed)) * 0.1f * -Mathf.Sign(sideSpeed))), 1), maxSteer);
 		}
 		targetSteer = tempSteer * steerInput;
 		if (ignition && accelConstant != 0 && (gear == -1 || !(Mathf.Abs(forwardSpeed) >= (maxSpeed - maxSpeed * Mathf.Abs(Math.Sign(Math.Sign(gear) - Mathf.Abs(Mathf.Min(1, Mathf.Abs(gear)))) * 0.7f)) * Mathf.Abs(accelConstant))))
@@ -1760,7 +1760,7 @@ public class VehicleParent : MonoBehaviour
 					}
 					else
 					{
-						camDot = 0f - Vector3.Dot(base.transform.TransformDirection(engineDirection), (base.transform.position - camFollow.position).normalized);
+						camDot = -Vector3.Dot(base.transform.TransformDirection(engineDirection), (base.transform.position - camFollow.position).normalized);
 					}
 				}
 				targetPitch = Mathf.Lerp(targetPitch, pitchLerp, pitchT * delta);
@@ -1785,7 +1785,7 @@ public class VehicleParent : MonoBehaviour
 						{
 							reverseSnd.Play();
 						}
-						reverseSnd.pitch = ((!(allDrivenGrounded && !(forwardSpeed >= -1))) ? (Mathf.Lerp(reverseSnd.pitch, ((!autoShift) ? Mathf.Max(0, accelConstant) : (0f - Mathf.Min(0, accelConstant))) * 1.5f * Time.timeScale, 0.001f * delta)) : (engine.pitch / maxPitch * 1.5f * Time.timeScale));
+						reverseSnd.pitch = ((!(allDrivenGrounded && !(forwardSpeed >= -1))) ? (Mathf.Lerp(reverseSnd.pitch, ((!autoShift) ? Mathf.Max(0, accelConstant) : -Mathf.Min(0, accelConstant)) * 1.5f * Time.timeScale, 0.001f * delta)) : (engine.pitch / maxPitch * 1.5f * Time.timeScale));
 						// Ceil(timeScale) is 0 when paused, which mutes this. The divisor floor
 						// avoids dividing by zero.
 						reverseSnd.volume = reverseSnd.pitch * 0.66f * volumeFactor / Mathf.Max(0.0001f, Time.timeScale) * Mathf.Ceil(Time.timeScale);
@@ -1840,7 +1840,7 @@ public class VehicleParent : MonoBehaviour
 				// height term grows up to 2× when inverted, through (1 − upDot)/2.
 				if (!(airTimer <= 0.1f))
 				{
-					float airScore = velMag * 0.1f + airTimer + airDistance * 0.1f + airHeight * 0.5f * (1 + (0f - upDot + 1) * 0.5f);
+					float airScore = velMag * 0.1f + airTimer + airDistance * 0.1f + airHeight * 0.5f * (1 + (1 - upDot) * 0.5f);
 					if (boostType == 1 && boosting)
 					{
 						tempBoost = Mathf.Min(1, tempBoost + 2E-05f * Mathf.Min(airScore, 50) * delta * boostFillRate);
