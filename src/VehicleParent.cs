@@ -2134,7 +2134,7 @@ public class VehicleParent : MonoBehaviour
 				{
 					hitByWheel = true;
 				}
-				if ((WheelEnhance)contactPoint.thisCollider.GetComponent(typeof(WheelEnhance)) != null)
+				if (contactPoint.thisCollider.GetComponent(typeof(WheelEnhance)) != null)
 				{
 					hitByEnhancedWheel = true;
 				}
@@ -2166,7 +2166,7 @@ public class VehicleParent : MonoBehaviour
 				}
 				colTime = 20;
 			}
-			if (((WheelEnhance)col.contacts[0].thisCollider.GetComponent(typeof(WheelEnhance))) != null)
+			if (col.contacts[0].thisCollider.GetComponent(typeof(WheelEnhance)) != null)
 			{
 				CarWheelScript carWheelScript = (CarWheelScript)((CarWheelColScript)col.contacts[0].thisCollider.transform.parent.GetComponent(typeof(CarWheelColScript))).visualWheel.GetComponent(typeof(CarWheelScript));
 				if (carWheelScript.hitSnd != null && !carWheelScript.hitSnd.isPlaying)
@@ -2215,7 +2215,7 @@ public class VehicleParent : MonoBehaviour
 		if (stayCol.contacts.Length > 0)
 		{
 			// Resting on the body below speed √5 with no wheel down counts as a crash.
-			if ((WheelEnhance)stayCol.contacts[0].thisCollider.GetComponent(typeof(WheelEnhance)) == null && canCrash && base.rigidbody.velocity.sqrMagnitude < 5 && !oneGrounded && stayCol.contacts[0].otherCollider.tag != "Dynamic Object" && ((stayCol.contacts[0].otherCollider.attachedRigidbody == null) ? (stayCol.contacts[0].otherCollider.gameObject.layer != 8) : (stayCol.contacts[0].otherCollider.attachedRigidbody.gameObject.layer != 8)))
+			if (stayCol.contacts[0].thisCollider.GetComponent(typeof(WheelEnhance)) == null && canCrash && base.rigidbody.velocity.sqrMagnitude < 5 && !oneGrounded && stayCol.contacts[0].otherCollider.tag != "Dynamic Object" && ((stayCol.contacts[0].otherCollider.attachedRigidbody == null) ? (stayCol.contacts[0].otherCollider.gameObject.layer != 8) : (stayCol.contacts[0].otherCollider.attachedRigidbody.gameObject.layer != 8)))
 			{
 				crashing = true;
 			}
@@ -2223,7 +2223,7 @@ public class VehicleParent : MonoBehaviour
 			{
 				rollCrash = true;
 			}
-			if (stayCol.contacts[0].thisCollider.GetType() != typeof(WheelCollider) && (WheelEnhance)stayCol.contacts[0].thisCollider.GetComponent(typeof(WheelEnhance)) == null && sparks != null && hitSource != null)
+			if (stayCol.contacts[0].thisCollider.GetType() != typeof(WheelCollider) && stayCol.contacts[0].thisCollider.GetComponent(typeof(WheelEnhance)) == null && sparks != null && hitSource != null)
 			{
 				sparks.transform.parent.position = stayCol.contacts[0].point;
 			}
