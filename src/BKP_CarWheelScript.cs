@@ -44,7 +44,7 @@ public class BKP_CarWheelScript : MonoBehaviour
     
     private float dirDot = 1;
     private Vector3 normDir;
-    private Vector3 normQuat;
+    private Vector3 sideDir;
     public ParticleSystem spark;
     private SparkScript sparkScr;
     [System.NonSerialized]
@@ -228,14 +228,14 @@ public class BKP_CarWheelScript : MonoBehaviour
                 tireVerts = new UnityScript.Lang.Array();
                 tireuv = new UnityScript.Lang.Array();
                 tireCol = new UnityScript.Lang.Array();
-                normQuat = curMark.InverseTransformDirection(Quaternion.AngleAxis(90, hit.normal) * normDir.normalized).normalized;
+                sideDir = curMark.InverseTransformDirection(Quaternion.AngleAxis(90, hit.normal) * normDir.normalized).normalized;
                 // Each edge vertex sits 0.02 above the hit point along the surface normal so the
                 // mark does not z-fight the ground. It is pushed sideways by width times dirDot
-                // along normQuat, the travel direction turned 90 degrees about the normal. dirDot
+                // along sideDir, the travel direction turned 90 degrees about the normal. dirDot
                 // is clamped to at least 0.7, or 0.3 on a rim, so sideways slides draw narrower
                 // marks.
-                tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + hit.normal * 0.02f) + normQuat * width * dirDot);
-                tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + hit.normal * 0.02f) + normQuat * -width * dirDot);
+                tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + hit.normal * 0.02f) + sideDir * width * dirDot);
+                tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + hit.normal * 0.02f) + sideDir * -width * dirDot);
                 tireuv.Add(new Vector2(0, 0));
                 tireuv.Add(new Vector2(1, 1));
                 tireCol.Add(new Color(255, 255, 255, slip));
@@ -244,7 +244,7 @@ public class BKP_CarWheelScript : MonoBehaviour
             }
             else
             {
-                normQuat = curMark.InverseTransformDirection(Quaternion.AngleAxis(90, hit.normal) * normDir.normalized).normalized;
+                sideDir = curMark.InverseTransformDirection(Quaternion.AngleAxis(90, hit.normal) * normDir.normalized).normalized;
                 // A popped rim and a whole tire use different materials and clips, so a change of
                 // state between the two ends the current mark and the next one starts with the
                 // right look.
@@ -262,8 +262,8 @@ public class BKP_CarWheelScript : MonoBehaviour
                 tireTris = tireMesh.triangles;
                 tireuv = tireMesh.uv;
                 tireCol = tireMesh.colors;
-                tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + hit.normal * 0.02f) + normQuat * width * dirDot);
-                tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + hit.normal * 0.02f) + normQuat * -width * dirDot);
+                tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + hit.normal * 0.02f) + sideDir * width * dirDot);
+                tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + hit.normal * 0.02f) + sideDir * -width * dirDot);
                 // Each pair of new vertices closes one quad with the previous pair as two
                 // triangles. Vertices alternate left and right, so the last four indices give
                 // previous-left, previous-right, new-left, new-right.
@@ -389,8 +389,8 @@ public class BKP_CarWheelScript : MonoBehaviour
         if(skidding && skidTimer > 0 && tireVerts.length > 2 && wheelCol.isGrounded && curMark)
         {
             tireMesh = ((MeshFilter)curMark.GetComponent(typeof(MeshFilter))).mesh;
-            tireVerts[tireVerts.length - 2] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + (normDir * 0.02f * fixedDelta) + hit.normal * 0.02f) + normQuat * width * dirDot;
-            tireVerts[tireVerts.length - 1] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + (normDir * 0.02f * fixedDelta) + hit.normal * 0.02f) + normQuat * -width * dirDot;
+            tireVerts[tireVerts.length - 2] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + (normDir * 0.02f * fixedDelta) + hit.normal * 0.02f) + sideDir * width * dirDot;
+            tireVerts[tireVerts.length - 1] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(hit.point + (normDir * 0.02f * fixedDelta) + hit.normal * 0.02f) + sideDir * -width * dirDot;
             tireMesh.vertices = (Vector3[]) tireVerts.ToBuiltin(typeof(Vector3));
             tireMesh.RecalculateNormals();
             tireMesh.RecalculateBounds();

@@ -91,7 +91,7 @@ public class CarWheelScript : MonoBehaviour
 
    private Vector3 normDir;
 
-   private Vector3 normQuat;
+   private Vector3 sideDir;
 
    public ParticleSystem spark;
 
@@ -289,13 +289,13 @@ public class CarWheelScript : MonoBehaviour
             tireVerts = new Array();
             tireuv = new Array();
             tireCol = new Array();
-            // normQuat is the sideways direction across the travel direction, in the mark's local
+            // sideDir is the sideways direction across the travel direction, in the mark's local
             // space; the two edge vertices are offset along it by width.
-            normQuat = curMark.InverseTransformDirection(Quaternion.AngleAxis(90f, wheelHit.normal) * normDir.normalized).normalized;
+            sideDir = curMark.InverseTransformDirection(Quaternion.AngleAxis(90f, wheelHit.normal) * normDir.normalized).normalized;
             // Each new segment adds two vertices 0.02 above the ground so the mark does not
             // z-fight with the surface.
-            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * width * dirDot);
-            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * -width * dirDot);
+            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + sideDir * width * dirDot);
+            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + sideDir * -width * dirDot);
             tireuv.Add(new Vector2(0f, 0f));
             tireuv.Add(new Vector2(1f, 1f));
             tireCol.Add(new Color(255f, 255f, 255f, slip));
@@ -304,7 +304,7 @@ public class CarWheelScript : MonoBehaviour
          }
          else
          {
-            normQuat = curMark.InverseTransformDirection(Quaternion.AngleAxis(90f, wheelHit.normal) * normDir.normalized).normalized;
+            sideDir = curMark.InverseTransformDirection(Quaternion.AngleAxis(90f, wheelHit.normal) * normDir.normalized).normalized;
             // If the tire popped or was fixed during a mark, the mark ends so the next one uses
             // the matching material and sound.
             if ((popped && screech.clip != rimScrape) || (!popped && screech.clip == rimScrape))
@@ -322,8 +322,8 @@ public class CarWheelScript : MonoBehaviour
             tireTris = tireMesh.triangles;
             tireuv = tireMesh.uv;
             tireCol = tireMesh.colors;
-            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * width * dirDot);
-            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + normQuat * -width * dirDot);
+            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + sideDir * width * dirDot);
+            tireVerts.Add(carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + wheelHit.normal * 0.02f) + sideDir * -width * dirDot);
             // Two triangles join the new vertex pair to the previous pair; this assumes at least
             // four vertices, which holds because a new mark always starts with two.
             tireTris.Add(tireVerts.length - 2);
@@ -431,8 +431,8 @@ public class CarWheelScript : MonoBehaviour
       if (skidding && !(skidTimer <= 0f) && tireVerts.length > 2 && wheelCol.isGrounded && curMark)
       {
          tireMesh = ((MeshFilter)curMark.GetComponent(typeof(MeshFilter))).mesh;
-         tireVerts[tireVerts.length - 2] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + normDir * 0.02f * fixedDelta + wheelHit.normal * 0.02f) + normQuat * width * dirDot;
-         tireVerts[tireVerts.length - 1] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + normDir * 0.02f * fixedDelta + wheelHit.normal * 0.02f) + normQuat * -width * dirDot;
+         tireVerts[tireVerts.length - 2] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + normDir * 0.02f * fixedDelta + wheelHit.normal * 0.02f) + sideDir * width * dirDot;
+         tireVerts[tireVerts.length - 1] = carScript.otherVelocity * 0.01f * fixedDelta + curMark.InverseTransformPoint(wheelHit.point + normDir * 0.02f * fixedDelta + wheelHit.normal * 0.02f) + sideDir * -width * dirDot;
          tireMesh.vertices = (Vector3[])tireVerts.ToBuiltin(typeof(Vector3));
          tireMesh.RecalculateNormals();
          tireMesh.RecalculateBounds();

@@ -64,7 +64,7 @@ public class HUDScript : MonoBehaviour {
 	float stuntPos;
 	
 	float distUnit;
-	string distUnit2;
+	string distUnitText;
 	float speedUnit;
 	
 	float boostTypeConstant;
@@ -107,18 +107,18 @@ public class HUDScript : MonoBehaviour {
 		distUnit = (!ControlScript.metricUnits)?1.094f:1;
 		// Distances are multiplied by distUnit before display: 100 m shows as 109 yds when metric
 		// units are off.
-		distUnit2 = (!ControlScript.metricUnits)?" yds":" m";
+		distUnitText = (!ControlScript.metricUnits)?" yds":" m";
 		// Speed is multiplied by velocity: 10 gives 22 at 2.237 in imperial mode, or 36 at 3.599
 		// in metric mode.
 		speedUnit = (!ControlScript.metricUnits)?2.237f:3.599f;
 	}
 	
 	public virtual void Update () {
-		float scaleThis;
+		float shadowScale;
 		
 		// The shadow offset grows on narrow screens: 1920 wide gives 1, 1280 gives 1.5, and 960 or
 		// less gives the upper limit of 2.
-		scaleThis = Mathf.Clamp(1920/(float)Screen.width,1,2);
+		shadowScale = Mathf.Clamp(1920/(float)Screen.width,1,2);
 		
 		// Each active drift or jump frame resets the timer to 100, so at 0.02 per delta unit the
 		// previous text stays for 5000 delta units afterwards.
@@ -239,7 +239,7 @@ public class HUDScript : MonoBehaviour {
 			// below can go on showing it.
 			if(!wasStunting)
 				stuntTextPrev = ((TextMesh)stuntScore.GetComponent(typeof(TextMesh))).text;
-			((TextMesh)stuntScore.GetComponent(typeof(TextMesh))).text = string.Concat(stuntIndicate,((stuntIndicate!="Drift: ")?(Mathf.Round(Mathf.Max(targetScript.airDistance,targetScript.airHeight)*distUnit)).ToString("n0")+distUnit2:(Mathf.Round(targetScript.driftDist*distUnit)).ToString("n0")+distUnit2));
+			((TextMesh)stuntScore.GetComponent(typeof(TextMesh))).text = string.Concat(stuntIndicate,((stuntIndicate!="Drift: ")?(Mathf.Round(Mathf.Max(targetScript.airDistance,targetScript.airHeight)*distUnit)).ToString("n0")+distUnitText:(Mathf.Round(targetScript.driftDist*distUnit)).ToString("n0")+distUnitText));
 		}else if(targetScript.crashing && stuntIndicate == "Jump: "){
 			((TextMesh)stuntScore.GetComponent(typeof(TextMesh))).text = "Crashed";
 		}
@@ -272,16 +272,16 @@ public class HUDScript : MonoBehaviour {
 		// Four copies are pushed right, down, left and up by the same scaled amount, which
 		// outlines the text on every side.
 		if(stuntScoreShadow0 && stuntScoreShadow1 && stuntScoreShadow2 && stuntScoreShadow3){
-			stuntScoreShadow0.localPosition = new Vector3(0.012f*scaleThis,stuntScoreShadow0.localPosition.y,stuntScoreShadow0.localPosition.z);
-			stuntScoreShadow1.localPosition = new Vector3(stuntScoreShadow1.localPosition.x,-0.012f*scaleThis,stuntScoreShadow1.localPosition.z);
-			stuntScoreShadow2.localPosition = new Vector3(-0.012f*scaleThis,stuntScoreShadow2.localPosition.y,stuntScoreShadow2.localPosition.z);
-			stuntScoreShadow3.localPosition = new Vector3(stuntScoreShadow3.localPosition.x,0.012f*scaleThis,stuntScoreShadow3.localPosition.z);
+			stuntScoreShadow0.localPosition = new Vector3(0.012f*shadowScale,stuntScoreShadow0.localPosition.y,stuntScoreShadow0.localPosition.z);
+			stuntScoreShadow1.localPosition = new Vector3(stuntScoreShadow1.localPosition.x,-0.012f*shadowScale,stuntScoreShadow1.localPosition.z);
+			stuntScoreShadow2.localPosition = new Vector3(-0.012f*shadowScale,stuntScoreShadow2.localPosition.y,stuntScoreShadow2.localPosition.z);
+			stuntScoreShadow3.localPosition = new Vector3(stuntScoreShadow3.localPosition.x,0.012f*shadowScale,stuntScoreShadow3.localPosition.z);
 		}
 		if(stuntScoreShadowSmall0 && stuntScoreShadowSmall1 && stuntScoreShadowSmall2 && stuntScoreShadowSmall3){
-			stuntScoreShadowSmall0.localPosition = new Vector3(0.012f*scaleThis,stuntScoreShadowSmall0.localPosition.y,stuntScoreShadowSmall0.localPosition.z);
-			stuntScoreShadowSmall1.localPosition = new Vector3(stuntScoreShadowSmall1.localPosition.x,-0.012f*scaleThis,stuntScoreShadowSmall1.localPosition.z);
-			stuntScoreShadowSmall2.localPosition = new Vector3(-0.012f*scaleThis,stuntScoreShadowSmall2.localPosition.y,stuntScoreShadowSmall2.localPosition.z);
-			stuntScoreShadowSmall3.localPosition = new Vector3(stuntScoreShadowSmall3.localPosition.x,0.012f*scaleThis,stuntScoreShadowSmall3.localPosition.z);
+			stuntScoreShadowSmall0.localPosition = new Vector3(0.012f*shadowScale,stuntScoreShadowSmall0.localPosition.y,stuntScoreShadowSmall0.localPosition.z);
+			stuntScoreShadowSmall1.localPosition = new Vector3(stuntScoreShadowSmall1.localPosition.x,-0.012f*shadowScale,stuntScoreShadowSmall1.localPosition.z);
+			stuntScoreShadowSmall2.localPosition = new Vector3(-0.012f*shadowScale,stuntScoreShadowSmall2.localPosition.y,stuntScoreShadowSmall2.localPosition.z);
+			stuntScoreShadowSmall3.localPosition = new Vector3(stuntScoreShadowSmall3.localPosition.x,0.012f*shadowScale,stuntScoreShadowSmall3.localPosition.z);
 		}
 		
 		((TextMesh)totalScore.GetComponent(typeof(TextMesh))).text = "Score: "+targetScript.score.ToString("n0");
@@ -292,20 +292,20 @@ public class HUDScript : MonoBehaviour {
 			((TextMesh)totalScoreShadow1.GetComponent(typeof(TextMesh))).text = ((TextMesh)totalScore.GetComponent(typeof(TextMesh))).text;
 			((TextMesh)totalScoreShadow2.GetComponent(typeof(TextMesh))).text = ((TextMesh)totalScore.GetComponent(typeof(TextMesh))).text;
 			((TextMesh)totalScoreShadow3.GetComponent(typeof(TextMesh))).text = ((TextMesh)totalScore.GetComponent(typeof(TextMesh))).text;
-			totalScoreShadow0.localPosition = new Vector3(0.012f*scaleThis,totalScoreShadow0.localPosition.y,totalScoreShadow0.localPosition.z);
-			totalScoreShadow1.localPosition = new Vector3(totalScoreShadow1.localPosition.x,-0.012f*scaleThis,totalScoreShadow1.localPosition.z);
-			totalScoreShadow2.localPosition = new Vector3(-0.012f*scaleThis,totalScoreShadow2.localPosition.y,totalScoreShadow2.localPosition.z);
-			totalScoreShadow3.localPosition = new Vector3(totalScoreShadow3.localPosition.x,0.012f*scaleThis,totalScoreShadow3.localPosition.z);
+			totalScoreShadow0.localPosition = new Vector3(0.012f*shadowScale,totalScoreShadow0.localPosition.y,totalScoreShadow0.localPosition.z);
+			totalScoreShadow1.localPosition = new Vector3(totalScoreShadow1.localPosition.x,-0.012f*shadowScale,totalScoreShadow1.localPosition.z);
+			totalScoreShadow2.localPosition = new Vector3(-0.012f*shadowScale,totalScoreShadow2.localPosition.y,totalScoreShadow2.localPosition.z);
+			totalScoreShadow3.localPosition = new Vector3(totalScoreShadow3.localPosition.x,0.012f*shadowScale,totalScoreShadow3.localPosition.z);
 		}
 		if(tempScoreShadow0 && tempScoreShadow1 && tempScoreShadow2 && tempScoreShadow3){
 			((TextMesh)tempScoreShadow0.GetComponent(typeof(TextMesh))).text = ((TextMesh)tempScore.GetComponent(typeof(TextMesh))).text;
 			((TextMesh)tempScoreShadow1.GetComponent(typeof(TextMesh))).text = ((TextMesh)tempScore.GetComponent(typeof(TextMesh))).text;
 			((TextMesh)tempScoreShadow2.GetComponent(typeof(TextMesh))).text = ((TextMesh)tempScore.GetComponent(typeof(TextMesh))).text;
 			((TextMesh)tempScoreShadow3.GetComponent(typeof(TextMesh))).text = ((TextMesh)tempScore.GetComponent(typeof(TextMesh))).text;
-			tempScoreShadow0.localPosition = new Vector3(0.012f*scaleThis,tempScoreShadow0.localPosition.y,tempScoreShadow0.localPosition.z);
-			tempScoreShadow1.localPosition = new Vector3(tempScoreShadow1.localPosition.x,-0.012f*scaleThis,tempScoreShadow1.localPosition.z);
-			tempScoreShadow2.localPosition = new Vector3(-0.012f*scaleThis,tempScoreShadow2.localPosition.y,tempScoreShadow2.localPosition.z);
-			tempScoreShadow3.localPosition = new Vector3(tempScoreShadow3.localPosition.x,0.012f*scaleThis,tempScoreShadow3.localPosition.z);
+			tempScoreShadow0.localPosition = new Vector3(0.012f*shadowScale,tempScoreShadow0.localPosition.y,tempScoreShadow0.localPosition.z);
+			tempScoreShadow1.localPosition = new Vector3(tempScoreShadow1.localPosition.x,-0.012f*shadowScale,tempScoreShadow1.localPosition.z);
+			tempScoreShadow2.localPosition = new Vector3(-0.012f*shadowScale,tempScoreShadow2.localPosition.y,tempScoreShadow2.localPosition.z);
+			tempScoreShadow3.localPosition = new Vector3(tempScoreShadow3.localPosition.x,0.012f*shadowScale,tempScoreShadow3.localPosition.z);
 		}
 	}
 	
