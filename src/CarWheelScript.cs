@@ -14,10 +14,6 @@ public class CarWheelScript : MonoBehaviour
 
    private float steerDelta;
 
-   /// <summary>
-   /// Tire-mark vertices are stored in pairs, one on each side of the wheel contact, so a count of
-   /// vertices halved gives the number of mark segments.
-   /// </summary>
    public Transform car;
 
    private bool skidding;
@@ -28,6 +24,10 @@ public class CarWheelScript : MonoBehaviour
 
    private Mesh tireMesh;
 
+   /// <summary>
+   /// Tire-mark vertices are stored in pairs, one on each side of the wheel contact, so a count of
+   /// vertices halved gives the number of mark segments.
+   /// </summary>
    private Array tireVerts = new Array();
 
    private Array tireTris = new Array();

@@ -180,7 +180,7 @@ public class ControlScript : MonoBehaviour
 	void Update()
 	{
 		// Delta is milliseconds scaled by time scale, e.g. 16.7 ms at 0.5 scale gives about 8.3;
-		// frameDelta ignores time scale.
+		// frameDelta takes the same scaled frame time.
 		delta = Time.deltaTime * 1000;
 		frameDelta = Time.deltaTime * 1000;
 

@@ -143,7 +143,7 @@ public class ControlScript1 : MonoBehaviour
 	{
 		// Milliseconds of game time; at timeScale 0.5 and a 20 ms frame this is 10.
 		delta = ControlScript.delta = Time.deltaTime * 1000;
-		// Milliseconds of real frame time, ignoring time scale.
+		// The same scaled milliseconds as delta.
 		frameDelta = ControlScript.frameDelta = Time.deltaTime * 1000;
 		// Time scale is restored first so the reloaded level does not start slowed or paused.
 		if (Input.GetButtonDown(restartButton))

@@ -165,7 +165,7 @@ public class ControlScript2 : UnityEngine.MonoBehaviour {
 		// Milliseconds scaled by time scale, so it is zero while paused; at 60 fps and scale 1 it
 		// is about 16.7.
 		delta = ControlScript.delta = UnityEngine.Time.deltaTime * 1000; 
-		// Unscaled milliseconds per frame, still counting while time scale is zero.
+		// The same scaled milliseconds as delta, so it is zero while paused too.
 		frameDelta = ControlScript.frameDelta = UnityEngine.Time.deltaTime * 1000;
 		// Reads the instance field, not the static copy used for the other bindings.
 		if (UnityEngine.Input.GetButtonDown (restartButton)) { 
