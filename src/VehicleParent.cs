@@ -1,7 +1,5 @@
 using System;
-using System.Runtime.CompilerServices;
 using UnityEngine;
-using UnityScript.Lang;
 /// <summary>
 /// Vehicle controller. FixedUpdate applies forces, wheel torque and friction; Update reads input
 /// and runs gears, boost, sound, shadow and scoring. Speeds are local to the body (or crabby when
@@ -1482,7 +1480,7 @@ public class VehicleParent : MonoBehaviour
 			}
 			else
 			{
-				ignition = ((!wantsToBeOn) ? false : true);
+				ignition = wantsToBeOn;
 			}
 		}
 		if (oneGrounded && !(Vector3.Dot(norm.forward, base.transform.forward) <= 0.5f))
